@@ -1,0 +1,173 @@
+using UnityEngine;
+using IXTADOR.Core;
+using IXTADOR.Core.Data;
+
+namespace IXTADOR.Core
+{
+	/// <summary>
+	/// Persistent owner of every DataTable and of the session end time that feeds offline
+	/// cooldowns.
+	/// </summary>
+	public class DataManager : MonoBehaviour
+	{
+		private static DataManager _instance;
+
+		public static DataManager Instance
+		{
+			get {
+				if(_instance == null)
+				{
+					_instance = (DataManager)FindObjectOfType(typeof(DataManager));
+					if(_instance == null)
+					{
+						GameObject obj = Resources.Load("_DataManager", typeof(GameObject)) as GameObject;
+						GameObject inst = Instantiate(obj, Vector3.zero, Quaternion.identity) as GameObject;
+						_instance = inst.GetComponent<DataManager>();
+					}
+				}
+				
+				return _instance;
+			}
+		}
+		
+		private bool bDestroy = false;
+		private System.DateTime currentDateTime;
+		private System.DateTime oldDateTime;
+		
+		private static string SESSION_END_TIME = "Common.SessionEndTime";
+
+		//do NOT add things to this array,
+		// you must make a new file or folder for compartmentalized data,
+		// this is a master list of all data
+		public DataTable[] dataTables;
+		
+		void OnDisable()
+		{
+		}
+		
+		void OnApplicationQuit()
+		{
+		}
+		
+		/// <summary>
+		/// Saving here also covers the duplicate destroyed in Awake, which writes its tables too.
+		/// </summary>
+		void OnDestroy()
+		{
+			bDestroy = true;
+			Save ();
+		}
+
+		
+		void Awake()
+		{
+			if( Instance == this )
+			{
+				DontDestroyOnLoad( gameObject );
+				currentDateTime = System.DateTime.Now;
+			}
+			else
+			{
+				Destroy( gameObject );
+				return;
+			}
+		}
+		
+		void OnEnable()
+		{
+			Load();
+		}
+		
+		/// <summary>
+		/// Pausing saves and resuming reloads, so the time away is charged to the cooldowns.
+		/// </summary>
+		void OnApplicationPause( bool bPause )
+		{
+			if( bPause )
+			{
+				Save();
+			}
+			else
+			{
+				Load ();
+			}
+		}
+		
+		public void Load()
+		{
+			// GET HOW MUCH TIME HAS PASSED SINCE LAST UPDATE
+			long tempOldDateTime = 0;
+
+			if( PlayerPrefs.HasKey(SESSION_END_TIME) )
+			{
+				tempOldDateTime = System.Convert.ToInt64( PlayerPrefs.GetString( SESSION_END_TIME ) );
+				oldDateTime = System.DateTime.FromBinary( tempOldDateTime );
+				currentDateTime = System.DateTime.Now;
+			}
+			else
+			{
+				currentDateTime = System.DateTime.Now;
+				oldDateTime = currentDateTime;
+			}
+
+			// Elapsed wall time since the last Save. It is zero on first run, and it is cut to int
+			// milliseconds below, which overflows after about 24 days away.
+			System.TimeSpan duration = System.TimeSpan.FromMilliseconds(currentDateTime.Subtract( oldDateTime ).TotalMilliseconds);
+
+			for( int i = 0; i < dataTables.Length; i++ )
+			{
+				if( dataTables[i] == null )
+					continue;
+				
+				DataTable table = dataTables[i];
+				
+				table.Load();
+			}
+
+			CooldownTimers ct = GetComponent<CooldownTimers>();
+			if( ct != null )
+			{
+				ct.Adjust((int)(duration.TotalMilliseconds));
+			}
+		}
+		
+		public void Save()
+		{
+			for( int i = 0; i < dataTables.Length; i++ )
+			{
+				if( dataTables[i] == null )
+					continue;
+
+				DataTable table = dataTables[i];
+
+				table.Save();
+			}
+
+			//update last save time
+			long temp = System.DateTime.Now.ToBinary();
+			PlayerPrefs.SetString (SESSION_END_TIME, temp.ToString ());
+
+			//store
+			PlayerPrefs.Save ();
+		}
+
+		public DataTable GetTableByName( string tgtId )
+		{
+			for( int i = 0; i < dataTables.Length; i++ )
+			{
+				if( dataTables[i] == null )
+					continue;
+				
+				if( (dataTables[i]).name != tgtId )
+					continue;
+				
+				return dataTables[i];
+			}
+			
+			MWLog.LogError("Cannot Find DataTable:"+tgtId);
+			// An unknown name logs and returns the first table instead of null, so the caller gets
+			// the wrong table silently.
+			return dataTables[0];
+		}
+	}
+}
