@@ -53,7 +53,7 @@ public class CoinGet : MonoBehaviour
 	void PlayAnimation ()
 	{
 		AudioManager.Instance.TriggerOneShot ("AUDIO_SFX_Banner_Collect_FreeGift");
-		AudioManager.Instance.StartMusicFade(0.2f, (AudioManager.Instance.GetMusicVolume() * 0.3f), 0.1f);
+		AudioManager.Instance.StartMusicFade(0.2f, (AudioManager.Instance.GetMusicVolume() * 0.3f), 0.1f, false);
 
 		CoinsTextGroup.transform.localScale = new Vector3 (1.5f, 1.5f, 1f);
 		StarburstCanvasGroup.alpha = 0.0f;
@@ -98,7 +98,7 @@ public class CoinGet : MonoBehaviour
 			}
 			gameObject.SetActive (false);
 			// Restores music to the volume captured before the earlier 30% dip.
-			AudioManager.Instance.StartMusicFade(0.3f, AudioManager.Instance.GetMusicVolume(), 0.2f);
+			AudioManager.Instance.StartMusicFade(0.3f, AudioManager.Instance.GetMusicVolume(), 0.2f, false);
 		}));
 	}
 }

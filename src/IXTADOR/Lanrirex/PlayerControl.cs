@@ -2032,12 +2032,10 @@ namespace IXTADOR.Lanrirex
 				GameObject next = null;
 
 				next = PoolManager.Instance.Get(skidVfxPrefab);
-				// The pooled object is activated before the null test that follows, so a null from
-				// the pool is not caught here.
-				next.SetActive(true);
 
 				if (next != null)
 				{
+					next.SetActive(true);
 					// Skid marks are pinned to x = 0 and y = 0.1, so they follow the lane position
 					// on z only. The scroller is given the track so the marks move with it.
 					pos.x = 0f;

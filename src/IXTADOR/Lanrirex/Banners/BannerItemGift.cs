@@ -66,7 +66,7 @@ namespace IXTADOR.Lanrirex.Banners
             // The gift info timer is reset to 0:3 each time the banner is configured.
             var table_gift_info = GameTimers.GetInt("cooldown_gift_info", true);
 
-            table_gift_info.Value = Tools.HoursMinutesToMiliseconds(0, 3);
+            table_gift_info.Value = Core.Tools.HoursMinutesToMiliseconds(0, 3);
 
             SetupCustomConfig();
         }
@@ -97,7 +97,7 @@ namespace IXTADOR.Lanrirex.Banners
         void ShowGiftCooldown()
         {
             specificDescription = "Next Gift In\n" +
-                                  Tools.GetHoursMinutesSecondsTimer(cooldownTimer.Value);
+                                  Core.Tools.GetHoursMinutesSecondsTimer(cooldownTimer.Value);
         }
         void ShowGiftPromo()
         {

@@ -1,3 +1,4 @@
+using IXTADOR.Core;
 using IXTADOR.Core.Data;
 using IXTADOR.Lanrirex.GameItems;
 using System.Collections.Generic;

@@ -98,7 +98,7 @@ namespace IXTADOR.Lanrirex.Banners
 			UIDataTable.GetString("UI_QuestDescription", false).Value = string.Empty;
 			questDescription = pDataTable.GetString("cooldown_description", true).Value;
 
-			questDescription = questDescription + "\n" + Tools.GetHoursMinutesSecondsTimer(cooldownTimer.Value);
+			questDescription = questDescription + "\n" + Core.Tools.GetHoursMinutesSecondsTimer(cooldownTimer.Value);
 
 			SetImageFieldColor(m_pImageIcon, Color.gray);
 			SetTextField(m_pTextDescription, questDescription);

@@ -14,11 +14,11 @@ namespace IXTADOR.Lanrirex.UI
 			if(m_pText != null)
 			{
 				// Treats the int as a time value for the hours/minutes/seconds formatter.
-				m_pText.text = Tools.GetHoursMinutesSecondsTimer(time);
+				m_pText.text = Core.Tools.GetHoursMinutesSecondsTimer(time);
 			}
 			else if(m_puGUIText != null)
 			{
-				m_puGUIText.text = Tools.GetHoursMinutesSecondsTimer(time);
+				m_puGUIText.text = Core.Tools.GetHoursMinutesSecondsTimer(time);
 			}
 		}
 

@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using IXTADOR.Lanrirex.GameItems;
+
+namespace IXTADOR.Lanrirex.Banners {
+	/// <summary>
+	/// The banner list of the game-over screen. Each time it is shown it makes a banner from each
+	/// entry; a banner that removes itself while being configured is not presented.
+	/// </summary>
+	public class BannerContainer : MonoBehaviour {
+		[Serializable]
+		public class BannerEntry {
+			public GameItemUI prefab;
+			public GameItemConfig config;
+		}
+
+		public BannerEntry[] banners;
+
+		/// <summary>
+		/// Where the banners are placed; this object when empty.
+		/// </summary>
+		public Transform bannerParent;
+
+		/// <summary>
+		/// The panel that holds the banners, closed by ClosePanel; this object when empty.
+		/// </summary>
+		public GameObject panelRef;
+
+		List<GameItemUI> shown = new List<GameItemUI>();
+
+		void OnEnable() {
+			ClearBanners();
+			if (banners == null) {
+				return;
+			}
+			foreach (BannerEntry entry in banners) {
+				MakeBanner(entry);
+			}
+		}
+
+		void OnDisable() {
+			ClearBanners();
+		}
+
+		void MakeBanner(BannerEntry entry) {
+			if (entry == null || entry.prefab == null || entry.config == null) {
+				return;
+			}
+			Transform parent = bannerParent != null ? bannerParent : transform;
+			GameObject go = (GameObject)Instantiate(entry.prefab.gameObject, parent);
+			go.name = "Banner_" + entry.config.id;
+			GameItemUI banner = go.GetComponent<GameItemUI>();
+			banner.containerRef = this;
+			shown.Add(banner);
+
+			banner.ConfigureDisplayElements(entry.config);
+			if (!shown.Contains(banner)) {
+				return;		// it removed itself
+			}
+			banner.OnBannerWillDisplay();
+
+			Button button = go.GetComponent<Button>();
+			if (button == null) {
+				button = go.AddComponent<Button>();
+			}
+			button.onClick.AddListener(banner.OnBannerClicked);
+		}
+
+		void ClearBanners() {
+			foreach (GameItemUI banner in shown) {
+				if (banner != null) {
+					Destroy(banner.gameObject);
+				}
+			}
+			shown.Clear();
+		}
+
+		/// <summary>
+		/// Forgets a banner; the banner destroys itself.
+		/// </summary>
+		public void RemoveBanner(GameObject go) {
+			shown.RemoveAll(b => b == null || b.gameObject == go);
+		}
+
+		public void RemoveQuestBanner() {
+			RemoveBannersOfKind<BannerItemUIQuest>();
+		}
+
+		public void RemoveVideoPromoBanner() {
+			RemoveBannersOfKind<BannerItemUIVideo>();
+		}
+
+		void RemoveBannersOfKind<T>() where T : GameItemUI {
+			foreach (GameItemUI banner in shown.ToArray()) {
+				if (banner is T) {
+					shown.Remove(banner);
+					Destroy(banner.gameObject);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Adds the prize offer banner (the entry whose prefab is a BannerItemPrize) unless one is shown.
+		/// </summary>
+		public void AddPrizeOfferBanner() {
+			foreach (GameItemUI banner in shown) {
+				if (banner is BannerItemPrize) {
+					return;
+				}
+			}
+			if (banners == null) {
+				return;
+			}
+			foreach (BannerEntry entry in banners) {
+				if (entry != null && entry.prefab is BannerItemPrize) {
+					MakeBanner(entry);
+					return;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Closes the panel that holds the banners.
+		/// </summary>
+		public void ClosePanel() {
+			(panelRef != null ? panelRef : gameObject).SetActive(false);
+		}
+	}
+}

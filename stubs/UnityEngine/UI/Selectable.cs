@@ -1,0 +1,48 @@
+// Stand-in for the Unity engine's UI (UnityEngine.UI): selectables — Button (onClick, clicked by a submit) and
+// Slider (value clamped to its range, onValueChanged).
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI {
+	public class Selectable : MonoBehaviour {
+		[SerializeField] bool m_Interactable = true;
+		public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+		public virtual bool IsInteractable() => m_Interactable;
+	}
+
+	public class Button : Selectable, ISubmitHandler {
+		[Serializable] public class ButtonClickedEvent : UnityEvent { }
+
+		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+
+		/// <summary>A submit clicks the button when it is active, enabled and interactable.</summary>
+		public virtual void OnSubmit(BaseEventData eventData) {
+			if (isActiveAndEnabled && IsInteractable()) m_OnClick.Invoke();
+		}
+	}
+
+	public class Slider : Selectable {
+		[Serializable] public class SliderEvent : UnityEvent<float> { }
+
+		[SerializeField] float m_MinValue = 0f;
+		[SerializeField] float m_MaxValue = 1f;
+		[SerializeField] float m_Value;
+		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
+
+		public float minValue { get => m_MinValue; set => m_MinValue = value; }
+		public float maxValue { get => m_MaxValue; set => m_MaxValue = value; }
+		public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+		/// <summary>Clamped to [minValue, maxValue]; a change is reported to onValueChanged.</summary>
+		public float value {
+			get => m_Value;
+			set {
+				float v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
+				if (v == m_Value) return;
+				m_Value = v;
+				m_OnValueChanged.Invoke(v);
+			}
+		}
+	}
+}
