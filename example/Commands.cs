@@ -13,7 +13,9 @@ using IXTADOR.Lanrirex.Menus;
 /// what the player sees. Tests drive the same code through Execute.
 /// </summary>
 public static class Commands {
-	public static TextWriter Out = System.Console.Out;
+	/// <summary>Where echoes and screens go (standard output when null).</summary>
+	public static TextWriter Out;
+	static TextWriter Writer => Out ?? System.Console.Out;
 
 	const string Help = "commands: frames N | key NAME | tap X Y | swipe up|down|left|right | click NAME | slide NAME VALUE | screen | pause | resume | quit";
 
@@ -32,7 +34,7 @@ public static class Commands {
 	public static bool Execute(string line) {
 		line = line.Trim();
 		if (line.Length == 0 || line.StartsWith("#")) return true;
-		Out.WriteLine("> " + line);
+		Writer.WriteLine("> " + line);
 		string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 		float x = 0f, y = 0f;
 		int n;
@@ -59,15 +61,15 @@ public static class Commands {
 		case "click" when w.Length == 2:
 			Button button = Find<Button>(w[1], b => b.enabled && b.interactable);
 			if (button != null) button.onClick.Invoke();
-			else Out.WriteLine("no active, interactable button named " + w[1]);
+			else Writer.WriteLine("no active, interactable button named " + w[1]);
 			break;
 		case "slide" when w.Length == 3 && Number(w[2], out x):
 			Slider slider = Find<Slider>(w[1], s => s.enabled && s.interactable);
 			if (slider != null) slider.value = x;
-			else Out.WriteLine("no active slider named " + w[1]);
+			else Writer.WriteLine("no active slider named " + w[1]);
 			break;
 		case "screen" when w.Length == 1:
-			foreach (string l in Screen()) Out.WriteLine(l);
+			foreach (string l in Screen()) Writer.WriteLine(l);
 			break;
 		case "pause" when w.Length == 1:
 			Engine.Pause(true);
@@ -79,7 +81,7 @@ public static class Commands {
 			Engine.Quit();
 			return false;
 		default:
-			Out.WriteLine(Help);
+			Writer.WriteLine(Help);
 			break;
 		}
 		return true;

@@ -31,14 +31,15 @@ public static class MainMenuScene {
 		b.onClick.AddListener(show.ToggleBoolean);
 	}
 
-	static void Volume(Transform parent, string name, string refId) {
+	/// <summary>A volume slider bound to a GameSettings float, and its value shown as a percentage.</summary>
+	static void Volume(Transform parent, string name, string refId, string label) {
 		var slider = Ui.Slider(parent, name).gameObject.AddComponent<UIDataTableGetFloat>();
 		slider.refTable = Content.SettingsTable;
 		slider.refId = refId;
 		var shown = Ui.Text(parent, name + "Value").gameObject.AddComponent<UIDataTableGetFloat>();
 		shown.refTable = Content.SettingsTable;
 		shown.refId = refId;
-		shown.PrefixWith = name + " ";
+		shown.PrefixWith = label;
 	}
 
 	public static void Build() {
@@ -65,15 +66,14 @@ public static class MainMenuScene {
 		var settings = Ui.Panel(root, "SettingsPanel", false);
 		Transform s = settings.transform;
 		Opener(root, "Settings", "UI_ShowSettings", settings);
-		Volume(s, "MusicVolume", "MUSICVolume");
-		Volume(s, "SoundVolume", "SFXVolume");
+		Volume(s, "MusicVolume", "MUSICVolume", "Music volume: ");
+		Volume(s, "SoundVolume", "SFXVolume", "Sound volume: ");
 		Toggle(s, "MusicMute", "MUSICMuted", "Music: off", "Music: on");
 		Toggle(s, "SoundMute", "SFXMuted", "Sound: off", "Sound: on");
 		Toggle(s, "Shaders", "SHADERS", "Shaders: on", "Shaders: off");
 
 		var services = settings.AddComponent<EBExternalGameServicesButtonAdapter>();
 		Toggle(s, "Notifications", "NOTIFICATIONS", "Notifications: on", "Notifications: off", services.ToggleNotificationSetting);
-		Ui.Button(s, "CloudSave", services.PromptToEnableCloudSave);
 		Ui.Button(s, "SavedGames", services.ShowCloudSaveScreen);
 		Ui.Button(s, "Achievements", services.ShowAchievementsScreen);
 		Ui.Button(s, "Leaderboards", services.ShowLeaderboardsScreen);

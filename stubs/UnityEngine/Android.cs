@@ -3,16 +3,15 @@
 using System;
 
 namespace UnityEngine {
-	public class AndroidJavaObject : IDisposable {
+	public class AndroidJavaObject {
 		public AndroidJavaObject(string className, params object[] args) => throw NoJava(className);
 
 		internal static Exception NoJava(string what) =>
-			new Exception("JNI: the Java class " + what + " can only be used on an Android device");
+			new Exception("JNI: Java is only reachable on an Android device (" + what + ")");
 
 		public void Call(string methodName, params object[] args) => throw NoJava(methodName);
 		public T Call<T>(string methodName, params object[] args) => throw NoJava(methodName);
 		public T GetStatic<T>(string fieldName) => throw NoJava(fieldName);
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject {

@@ -41,7 +41,6 @@ namespace UnityEngine {
 	public class Animation : Behaviour {
 		[NonSerialized] string m_Playing;
 		public bool Play(string animation) { m_Playing = animation; return true; }
-		public void Stop() => m_Playing = null;
 		public bool isPlaying => m_Playing != null && isActiveAndEnabled;
 		public bool IsPlaying(string name) => isPlaying && m_Playing == name;
 	}

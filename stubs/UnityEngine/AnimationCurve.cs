@@ -18,7 +18,6 @@ namespace UnityEngine {
 			this.keys = keys ?? new Keyframe[0];
 			Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time));
 		}
-		public int length => keys.Length;
 
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) {
 			float t = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);

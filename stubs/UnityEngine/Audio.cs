@@ -20,7 +20,6 @@ namespace UnityEngine {
 		[SerializeField] float m_Volume = 1f;
 		[SerializeField] float m_Pitch = 1f;
 		[SerializeField] bool m_Loop;
-		[SerializeField] bool m_Mute;
 		[NonSerialized] bool m_Playing, m_Paused;
 		[NonSerialized] float m_Time;
 
@@ -28,9 +27,6 @@ namespace UnityEngine {
 		public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
 		public float pitch { get => m_Pitch; set => m_Pitch = value; }
 		public bool loop { get => m_Loop; set => m_Loop = value; }
-		public bool mute { get => m_Mute; set => m_Mute = value; }
-		/// <summary>The playback position in seconds.</summary>
-		public float time { get => m_Time; set => m_Time = Math.Max(0f, value); }
 		public bool isPlaying => m_Playing && !m_Paused;
 
 		public void Play() {

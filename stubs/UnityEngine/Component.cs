@@ -72,6 +72,5 @@ namespace UnityEngine {
 		public void StopAllCoroutines() {
 			foreach (Coroutine co in Engine.coroutines) if (co.owner == this) co.Stop();
 		}
-		public static void print(object message) => Debug.Log(message);
 	}
 }

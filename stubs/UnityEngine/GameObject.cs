@@ -14,9 +14,6 @@ namespace UnityEngine {
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, Engine.SceneForNewObjects) { }
-		public GameObject(string name, params Type[] components) : this(name) {
-			foreach (Type t in components) AddComponent(t);
-		}
 		internal GameObject(string name, SceneData scene) {
 			m_Name = name;
 			m_Transform = new Transform();

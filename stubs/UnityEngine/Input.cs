@@ -15,7 +15,6 @@ namespace UnityEngine {
 		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 		/// <summary>The pointer in pixels, origin bottom left.</summary>
 		public static Vector3 mousePosition => s_Pointer;
-		public static int touchCount => s_Held.Contains(KeyCode.Mouse0) || s_Up.Contains(KeyCode.Mouse0) ? 1 : 0;
 
 		internal static void SetKey(KeyCode key, bool down) { if (down) s_Held.Add(key); else s_Held.Remove(key); }
 		internal static void SetPointer(Vector2 position, bool down) { s_Pointer = position; SetKey(KeyCode.Mouse0, down); }

@@ -44,21 +44,16 @@ namespace UnityEngine {
 	}
 
 	public struct ContactPoint {
-		internal ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider) {
-			this.point = point; this.normal = normal; this.thisCollider = thisCollider; this.otherCollider = otherCollider;
-		}
+		internal ContactPoint(Vector3 point, Vector3 normal) { this.point = point; this.normal = normal; }
 		public Vector3 point { get; }
 		/// <summary>Points from the other collider toward the one receiving the message.</summary>
 		public Vector3 normal { get; }
-		public Collider thisCollider { get; }
-		public Collider otherCollider { get; }
 	}
 
 	public class Collision {
 		internal Collision(Collider other, ContactPoint[] contacts) { collider = other; this.contacts = contacts; }
 		public Collider collider { get; }
 		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
 		public Rigidbody rigidbody => collider.attachedRigidbody;
 		public ContactPoint[] contacts { get; }
 	}
@@ -83,7 +78,6 @@ namespace UnityEngine {
 		public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
 		public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
 		public RigidbodyConstraints constraints { get => m_Constraints; set => m_Constraints = value; }
-		public float maxAngularVelocity { get; set; } = 7f;
 		public Vector3 position { get => transform.position; set => transform.position = value; }
 		public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 		public Vector3 velocity { get => m_Velocity; set { m_Velocity = value; m_Sleeping = false; } }
@@ -96,16 +90,15 @@ namespace UnityEngine {
 			m_Velocity += Change(force, mode);
 			m_Sleeping = false;
 		}
-		/// <summary>A torque in the body's own axes (unit inertia), capped at maxAngularVelocity.</summary>
+		/// <summary>A torque in the body's own axes (unit inertia); the spin is capped at 7 rad/s as Unity's default.</summary>
 		public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) {
 			if (m_IsKinematic) return;
 			m_AngularVelocity += Change(rotation * torque, mode);
-			if (m_AngularVelocity.magnitude > maxAngularVelocity) m_AngularVelocity = m_AngularVelocity.normalized * maxAngularVelocity;
+			if (m_AngularVelocity.magnitude > 7f) m_AngularVelocity = m_AngularVelocity.normalized * 7f;
 			m_Sleeping = false;
 		}
 		public void Sleep() => m_Sleeping = true;
 		public void WakeUp() => m_Sleeping = false;
-		public bool IsSleeping() => m_Sleeping;
 
 		Vector3 Change(Vector3 f, ForceMode mode) => mode switch {
 			ForceMode.Force => f * (Time.fixedDeltaTime / m_Mass),
@@ -194,7 +187,7 @@ namespace UnityEngine {
 					if (!Penetration(all[i].bounds, all[j].bounds, ContactOffset, null, out Vector3 normal, out _, out Vector3 point)) continue;
 					var pair = (all[i], all[j]);
 					touching.Add(pair);
-					if (!s_Touching.Contains(pair)) entered.Add((all[i], all[j], normal, point));
+					if (!s_Touching.Contains(pair) && !s_Touching.Contains((all[j], all[i]))) entered.Add((all[i], all[j], normal, point));
 				}
 			s_Touching = touching;
 
@@ -209,7 +202,7 @@ namespace UnityEngine {
 
 		static void Enter(Collider self, Collider other, bool trigger, Vector3 normal, Vector3 point) {
 			string message = trigger ? "OnTriggerEnter" : "OnCollisionEnter";
-			object arg = trigger ? other : new Collision(other, new[] { new ContactPoint(point, normal, self, other) });
+			object arg = trigger ? other : new Collision(other, new[] { new ContactPoint(point, normal) });
 			GameObject go = self.gameObject;
 			go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 			Rigidbody rb = self != null ? self.attachedRigidbody : null;

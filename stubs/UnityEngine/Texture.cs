@@ -22,8 +22,7 @@ namespace UnityEngine {
 	}
 
 	public class RenderTexture : Texture {
-		public RenderTexture(int width, int height, int depth) { Allocate(width, height); this.depth = depth; }
-		public int depth { get; set; }
+		public RenderTexture(int width, int height, int depth) { Allocate(width, height); }
 		/// <summary>The render texture that ReadPixels reads (null: the screen).</summary>
 		public static RenderTexture active { get; set; }
 
@@ -38,11 +37,6 @@ namespace UnityEngine {
 
 		public Color GetPixel(int x, int y) => m_Pixels[Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1)];
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = color; }
-		public Color[] GetPixels() => (Color[])m_Pixels.Clone();
-		public void SetPixels(Color[] colors) {
-			if (colors == null || colors.Length != m_Pixels.Length) throw new ArgumentException("SetPixels: array size does not match the texture");
-			Array.Copy(colors, m_Pixels, colors.Length);
-		}
 
 		/// <summary>Copies the source rect of RenderTexture.active (the black screen when none) to (destX, destY).</summary>
 		public void ReadPixels(Rect source, int destX, int destY) {
@@ -58,7 +52,6 @@ namespace UnityEngine {
 		}
 
 		public void Apply() => updateCount++;
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) => Apply();
 
 		/// <summary>A PNG file of the pixels (RGB for RGB24, RGBA otherwise), top row first.</summary>
 		public byte[] EncodeToPNG() {

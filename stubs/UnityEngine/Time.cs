@@ -10,10 +10,7 @@ namespace UnityEngine {
 		public static float deltaTime => s_InFixed ? s_FixedDelta : s_Delta;
 		public static float unscaledDeltaTime => s_UnscaledDelta;
 		public static float time => (float)timeAsDouble;
-		public static double timeAsDouble => s_InFixed ? s_FixedTime : s_Time;
-		public static float unscaledTime => (float)s_Unscaled;
-		public static float realtimeSinceStartup => (float)s_Unscaled;
-		public static float fixedTime => (float)s_FixedTime;
+		internal static double timeAsDouble => s_InFixed ? s_FixedTime : s_Time;
 		public static float fixedDeltaTime { get => s_FixedDelta; set => s_FixedDelta = value; }
 		public static float timeScale { get => s_TimeScale; set => s_TimeScale = value < 0f ? 0f : value; }
 		public static int frameCount { get; private set; }

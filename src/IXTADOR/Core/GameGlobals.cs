@@ -626,7 +626,7 @@ namespace IXTADOR.Core
             }
         }
 
-        void OnDestoy() { pausedObjs = null;  }
+        void OnDestroy() { pausedObjs = null;  }
 
         // some game globals
         // pausasable items
