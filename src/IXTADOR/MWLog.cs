@@ -7,8 +7,8 @@ namespace IXTADOR {
 	/// critical messages.
 	/// </summary>
 	public static class MWLog {
-		public const int FLAG_ERROR = 1 << 2;
-		public const int FLAG_CRITICAL = 1 << 8;
+		const int FLAG_ERROR = 1 << 2;
+		const int FLAG_CRITICAL = 1 << 8;
 
 		static int s_EnabledFlags;
 

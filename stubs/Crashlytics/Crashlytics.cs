@@ -1,5 +1,5 @@
 // Stand-in for the Crashlytics crash-reporting service (Fabric.Crashlytics): keeps the custom keys a crash
-// report would carry, and reports each call.
+// report would carry (nothing is sent when a key is set, so keys are kept, not reported), and reports the debug mode.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,7 +15,6 @@ namespace Fabric.Crashlytics {
 
 		public static void SetKeyValue(string key, string value) {
 			keys[key] = value;
-			Engine.Log("Crashlytics", "key " + key + " = " + value);
 		}
 
 		public static void SetDebugMode(bool debugMode) {

@@ -98,6 +98,7 @@ namespace UnityEngine {
 			activeScene = new SceneData("Untitled") { loaded = true };
 			scenes.Add(activeScene);
 			buildingScene = null;
+			inFrame = false;
 			Array.Clear(LayerNames);
 			LayerNames[0] = "Default"; LayerNames[1] = "TransparentFX"; LayerNames[2] = "Ignore Raycast"; LayerNames[4] = "Water"; LayerNames[5] = "UI";
 			fixedSteps = 0; fixedAccumulator = 0;
@@ -107,7 +108,9 @@ namespace UnityEngine {
 		}
 
 		// ---------------- the frame ----------------
+		static bool inFrame;
 		static void Frame(float dt) {
+			inFrame = true;
 			Time.BeginFrame(dt);
 			Input.BeginFrame();
 			RunPendingLoads();
@@ -129,6 +132,7 @@ namespace UnityEngine {
 			Broadcast(m => m.OnGUI, false);
 			FlushDestroys();
 			Input.EndFrame();
+			inFrame = false;
 		}
 
 		/// <summary>Sends one message to every enabled live component (Start first where due); pick null: Start only.</summary>
@@ -310,6 +314,7 @@ namespace UnityEngine {
 			}
 			var op = new AsyncOperation { sceneName = name, mode = mode };
 			pendingLoads.Add(op);
+			if (!inFrame) RunPendingLoads();   // the host's load (e.g. the first scene at launch) runs at once
 			return op;
 		}
 

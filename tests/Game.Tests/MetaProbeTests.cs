@@ -16,7 +16,7 @@ namespace Game.Tests {
 			try {
 			World.Launch();
 			World.StepUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600, "main menu");
-			Content.GlobalsTable.GetInt("coins").Value = 1000;
+			Content.GlobalsTable.GetInt("coins").Value = 1000; Content.GlobalsTable.GetBool("first_time_user_experience").Value = false;
 			World.Do("click Play", "frames 5");
 			S("gameplay");
 			World.Do("click Ride");

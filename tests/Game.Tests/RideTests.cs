@@ -236,8 +236,8 @@ namespace Game.Tests {
 
 		[Fact]
 		public void TheCameraRisesWithSpeedAndSwingsToTheCrash() {
-			// seed 3 makes this crash use both the crash camera and the slow motion
-			Ride.Start(obstacles: false, seed: 3);
+			// seed 21 makes this crash use both the crash camera and the slow motion
+			Ride.Start(obstacles: false, seed: 21);
 			Transform cam = Camera.main.transform;
 			CameraConfig view = GameGlobals.Instance.activeGameConfig.cameraConfiguration;
 			World.Do("frames 30");

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -7,17 +8,16 @@ using IXTADOR.Lanrirex;
 namespace Game.Tests {
 	public class ZzScratchRideTests {
 		[Fact]
-		public void Seeds() {
+		public void Dbg() {
 			var w = new StringWriter();
-			for (int seed = 13; seed <= 40; seed++) {
-				Ride.Start(obstacles: false, seed: seed);
-				World.Do("frames 30", "key Space", "frames 360");
-				Ride.Place("Barrel", 5f);
-				World.StepUntil(() => Ride.State == eGameState.Wipeout, 120, "wipeout");
-				int cam = (int)typeof(PlayerControl).GetField("camType", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Ride.Player);
-				w.WriteLine(seed + " camType " + cam);
+			Ride.Start(firstTime: true);
+			Commands.Out = w;
+			for (int i = 0; i < 10; i++) {
+				w.WriteLine("d=" + Ride.Distance + " st=" + Ride.State + " sp=" + Ride.Speed + " pos=" + Ride.Player.transform.position + " t=" + Time.time + " fc=" + Time.frameCount);
+				World.Do("frames 30");
 			}
-			File.WriteAllText("/tmp/tr/seeds.txt", w.ToString());
+			World.Do("screen");
+			File.WriteAllText("/tmp/tr/dbg.txt", w.ToString() + string.Join("\n", Engine.LogLines.Where(l => !l.Contains("key Distance"))));
 		}
 	}
 }

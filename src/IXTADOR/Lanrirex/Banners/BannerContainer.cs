@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using IXTADOR.Core;
 using IXTADOR.Lanrirex.GameItems;
 
 namespace IXTADOR.Lanrirex.Banners {
@@ -55,7 +56,14 @@ namespace IXTADOR.Lanrirex.Banners {
 			banner.containerRef = this;
 			shown.Add(banner);
 
-			banner.ConfigureDisplayElements(entry.config);
+			GameItemConfig config = entry.config;
+			AvatarConfig avatar = config.objRef as AvatarConfig;
+			if (avatar != null) {
+				// A character banner works on this session's copy of its avatar.
+				config = Instantiate(config);
+				config.objRef = Array.Find(GameGlobals.Instance.avatars, a => a.id == avatar.id);
+			}
+			banner.ConfigureDisplayElements(config);
 			if (!shown.Contains(banner)) {
 				return;		// it removed itself
 			}
