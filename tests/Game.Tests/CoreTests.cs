@@ -35,13 +35,15 @@ namespace Game.Tests {
 			return line?.Substring(name.Length + 4);
 		}
 
+		internal static bool Shown(string name) => Engine.LiveObjects().Any(go => go.name == name && go.activeInHierarchy);
+
 		static AudioSource[] Sources => AudioManager.Instance.GetComponents<AudioSource>();
 		static AudioSource Music => Sources[18];	// 16 one-shot channels, 2 loop channels, then music
 
 		[Fact]
 		public void ProgressIsSavedAndCooldownsRunAlsoWhileAway() {
 			ToMenu();
-			World.Do("click Settings", "slide MusicVolume 0.3", "click MusicMute", "frames 1");
+			World.Do("click Settings", "frames 2", "slide MusicVolume 0.3", "click MusicMute", "frames 1");
 			Content.TimersTable.GetInt("cooldown_free_gift").Value = 3600000;	// an hour
 			Content.TimersTable.GetInt("cooldown_gift_info").Value = 300000;	// five minutes
 			World.Do("frames 60");
@@ -72,7 +74,7 @@ namespace Game.Tests {
 			Assert.Equal("AUDIO_MUSIC_Menu_Loop", Music.clip.name);
 			Assert.True(Music.isPlaying && Music.loop);
 
-			World.Do("click Settings", "slide MusicVolume 0.5", "frames 1");
+			World.Do("click Settings", "frames 2", "slide MusicVolume 0.5", "frames 1");
 			Assert.Equal(0.25f, Music.volume, 3);
 			World.Do("click MusicMute", "frames 1");
 			Assert.False(Music.isPlaying);
@@ -86,6 +88,129 @@ namespace Game.Tests {
 			Assert.Equal(0.075f, Music.volume, 3);	// ducked to 30 %
 			World.Do("frames 60");
 			Assert.Equal(0.25f, Music.volume, 3);
+		}
+
+		[Fact]
+		public void WidgetsShowTheTablesTickAwardsAndTimePanels() {
+			ToMenu();
+			Assert.Equal("Coins: 250", Text("Coins"));
+			Assert.Equal("Best distance: 0", Text("BestDistance"));
+			World.Do("click Settings", "frames 2");
+			Assert.Equal("Sound volume: 80 %", Text("SoundVolumeValue"));
+			Assert.Equal("Sound: on", Text("SoundMuteOff"));
+			World.Do("slide SoundVolume 0.25", "click SoundMute", "frames 2");
+			Assert.Equal("Sound volume: 25 %", Text("SoundVolumeValue"));
+			Assert.Equal(0.25f, Content.SettingsTable.GetFloat("SFXVolume").Value);
+			Assert.Equal("Sound: off", Text("SoundMuteOn"));
+			Assert.Null(Text("SoundMuteOff"));
+
+			// a pending award ticks into the wallet: at most 1000, 100, 10 and 1 per tick
+			Content.GlobalsTable.GetInt("award_coins").Value = 2500;
+			World.StepUntil(() => Content.GlobalsTable.GetInt("coins").Value != 250, 10, "first tick");
+			Assert.Equal(1361, Content.GlobalsTable.GetInt("coins").Value);
+			World.StepUntil(() => Content.GlobalsTable.GetInt("award_coins").Value == 0, 600, "award paid");
+			World.Do("frames 1");
+			Assert.Equal("Coins: 2750", Text("Coins"));
+
+			ToGameplay();
+			World.Do("click Ride", "frames 90");
+			float distance = GameGlobals.Instance.distance;
+			Assert.True(distance > 0f);
+			Assert.Equal(distance.ToString("N2"), Text("Distance"));
+			Assert.Equal(GameGlobals.Instance.speed.ToString("N2"), Text("Speed"));
+			Assert.Equal("0", Text("GasCans"));
+			Assert.Equal("Coins: 0", Text("RideCoins"));
+
+			bool done = false;
+			MenuManager.Instance.AwardUserCoinsWithAnimation(() => done = true, 100);
+			World.Do("frames 2");
+			Assert.Equal("+100 coins", Text("CoinsWon"));
+			World.Do("frames 150");
+			Assert.True(done);
+			Assert.False(MenuManager.Instance.coinGet.gameObject.activeSelf);
+
+			// the wipeout notice moves on to game over, whose banners show after a moment
+			MenuManager.Instance.OnGameOver();
+			World.Do("frames 2");
+			Assert.NotNull(Text("WipeoutTitle"));
+			World.Do("frames 125");
+			Assert.NotNull(Text("GameOverTitle"));
+			Assert.Null(Text("WipeoutTitle"));
+			Assert.False(Shown("Banners"));
+			World.Do("frames 30");
+			Assert.True(Shown("Banners"));
+		}
+	
+		[Fact]
+		public void AnalyticsEventsAndCrashKeysFollowThePlay() {
+			ToMenu();
+			Assert.Equal(new[] { "[Flurry] session started with key YOUR_FLURRY_ANDROID_API_KEY", "[Flurry] event Test" }, World.Logged("Flurry"));
+			Assert.Equal("Off", Crashlytics.Keys[EBCrashlyticsDataVarHooks.kDebugStatus]);
+			Assert.False(Crashlytics.DebugMode);
+			Assert.False(Crashlytics.Keys.ContainsKey(EBCrashlyticsDataVarHooks.kCoins));
+
+			ToGameplay();
+			World.Do("click Ride", "frames 60");
+			Assert.Contains("StartPlay {Coins=250, Character=Rookie}", FlurryAnalytics.Flurry.Events);
+			Assert.Equal("Rookie", Crashlytics.Keys[EBCrashlyticsDataVarHooks.kCharacter]);
+			Assert.Equal(GameGlobals.Instance.distance.ToString(), Crashlytics.Keys[EBCrashlyticsDataVarHooks.kDistance]);
+			Content.GlobalsTable.GetInt("coins").Value += 5;
+			Assert.Equal("255", Crashlytics.Keys[EBCrashlyticsDataVarHooks.kCoins]);
+		}
+
+		[Fact]
+		public void SupportMailCarriesTheStateAndSettings() {
+			ToMenu();
+			World.Do("click Settings", "frames 2", "slide SoundVolume 0.25", "click Shaders", "frames 1", "click Support");
+			string url = Assert.Single(World.Logged("URL")).Substring(6);
+			Assert.StartsWith("mailto:support@example.com?subject=Support%20Request&body=", url);
+			string body = Uri.UnescapeDataString(url.Substring(url.IndexOf("&body=") + 6));
+			Assert.StartsWith("App Version: 1.0\n", body);
+			Assert.Contains("\nSelected Character: Rookie\nUnlocked Characters: Rookie\nCloud Save Data dump: \nCloud Save not enabled\n", body);
+			Assert.EndsWith("Settings:\n\tMusic Volume: 0.8\n\tSFX Volume: 0.25\n\tNotifications: On\n\tShaders: Off\n\tCloud Save: Off", body);
+		}
+
+		[Fact]
+		public void AdsInTheEditorOfferNoVideoAndTakeTheFailurePath() {
+			ToMenu();
+			var ads = MULAdControl2Manager.AdControl;
+			Assert.False(ads.isRewardedAdAvailable());
+			Assert.False(ads.displayAd());
+			Assert.Equal(7, ads.getAdparamInt("video_coins", 7));
+			Assert.Equal("", ads.getLastAdNets());
+			var calls = new List<string>();
+			MULAdControl2Manager.Instance.DisplayIncentivizedVideoAd(() => calls.Add("started"), () => calls.Add("failed"),
+				() => calls.Add("rewarded"), () => calls.Add("closed"));
+			Assert.Equal(new[] { "failed" }, calls);
+			Assert.Contains("[Log] AdControl: no rewarded video shown", Engine.LogLines);
+		}
+
+		[Fact]
+		public void DebugEditorChangesAChosenTableThroughItsButtons() {
+			ToMenu();
+			World.Do("click Debug", "frames 2");
+			// 1280 px wide: table buttons 160 x 48 from (192, 96) every 164 px, bools 256 x 48 from (16, 204)
+			// every 260 px (IMGUI y runs down, taps up)
+			World.Do("tap 436 600", "tap 400 492");
+			Assert.True(Content.SettingsTable.GetBool("SFXMuted").Value);
+			Assert.False(Content.GlobalsTable.GetBool("critter_collection").Value);
+			World.Do("tap 272 600", "tap 144 492");
+			Assert.False(Content.GlobalsTable.GetBool("first_time_user_experience").Value);
+		}
+
+		[Fact]
+		public void SegmentFilesRoundTripThroughXml() {
+			var tile = new SaveMapTile { index = 4 };
+			tile.PrepareForSaving(new Vector3(2.7f, -0.5f, 3f), "ramp", 2);
+			var file = new SegmentSaveFileFormat { editMode = 1, cameraMode = 2, segmentName = "Easy_01", width = 3, height = 40, mapData = new[] { tile } };
+			var xml = new XmlSerializer(typeof(SegmentSaveFileFormat));
+			var text = new StringWriter();
+			xml.Serialize(text, file);
+			var back = (SegmentSaveFileFormat)xml.Deserialize(new StringReader(text.ToString()));
+			Assert.Equal((1, 2, "Easy_01", 3, 40), (back.editMode, back.cameraMode, back.segmentName, back.width, back.height));
+			SaveMapTile t = Assert.Single(back.mapData);
+			Assert.Equal(new[] { 2, -1, 3 }, t.xyz);
+			Assert.Equal(("ramp", 4, 2), (t.id, t.index, t.size));
 		}
 	}
 }

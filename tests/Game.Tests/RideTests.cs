@@ -31,7 +31,7 @@ namespace Game.Tests {
 			World.StepUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600, "main menu");
 			if (!firstTime) Globals.GetBool("first_time_user_experience", true).Value = false;
 			World.Do("click Play");
-			World.StepUntil(() => MenuManager.Instance != null && Shown("Panel_START") && State == eGameState.Menus, 900, "start panel");
+			World.StepUntil(() => MenuManager.Instance != null && Shown("Panel_START") && Speed > 0f, 900, "start panel");
 		}
 
 		/// <summary>The start panel's ride button; without obstacles the track deals no rows (the
@@ -104,8 +104,8 @@ namespace Game.Tests {
 			Assert.Equal(1, player.lane);
 			Assert.Equal(2f, player.transform.position.z, 2);
 			Assert.True(player.artContainer.position.z > 1.5f, "the art follows into the lane");
-			// a tap on the lower right half steers down, one on the boost corner does not
-			World.Do("tap 900 200", "tap 100 100", "frames 20");
+			// a tap on the lower right half steers down, one outside the buttons does nothing
+			World.Do("tap 900 200", "tap 400 600", "frames 20");
 			Assert.Equal(0, player.lane);
 			World.Do("swipe down", "frames 20");
 			Assert.Equal(-1, player.lane);
@@ -204,7 +204,8 @@ namespace Game.Tests {
 			Assert.Equal(distance, PlayerPrefs.GetFloat("GameGlobalsTable.FLOAT.best_distance"));
 			Assert.Contains(World.Logged("PlayGames"), l => l.Contains("score " + Mathf.CeilToInt(distance)));
 			Assert.Contains(World.Logged("Flurry"), l => l.Contains("GameOver"));
-			World.Do("quit");
+			// the total is added after the game-over save: the next save (the app sent away) keeps it
+			World.Do("pause");
 			Assert.Equal(distance, PlayerPrefs.GetFloat("GameGlobalsTable.FLOAT.total_distance"));
 		}
 

@@ -13,7 +13,7 @@ namespace Game.Tests {
 			Ride.Start(firstTime: true);
 			Commands.Out = w;
 			for (int i = 0; i < 10; i++) {
-				w.WriteLine("d=" + Ride.Distance + " st=" + Ride.State + " sp=" + Ride.Speed + " pos=" + Ride.Player.transform.position + " t=" + Time.time + " fc=" + Time.frameCount);
+				w.WriteLine("en=" + Ride.Player.isActiveAndEnabled + " paused=" + GameGlobals.isPaused + " fdt=" + Time.fixedDeltaTime + " ts=" + Time.timeScale + " d=" + Ride.Distance + " st=" + Ride.State + " sp=" + Ride.Speed + " pos=" + Ride.Player.transform.position + " t=" + Time.time + " fc=" + Time.frameCount);
 				World.Do("frames 30");
 			}
 			World.Do("screen");
