@@ -69,6 +69,9 @@ namespace UnityEngine {
 			HasQuit = true;
 			foreach (Component c in live.ToArray())
 				if (!c.m_Destroyed && c.m_GameObject.IsLive && c.m_GameObject.activeInHierarchy) Call(c, c.m_Messages.OnApplicationQuit);
+			// as the player unloads everything on quit: OnDisable and OnDestroy to every live object
+			foreach (GameObject go in LiveObjects()) if (go.transform.m_Parent == null) DestroyNow(go);
+			live.RemoveAll(c => c.m_Destroyed);
 			PlayerPrefs.Save();
 		}
 

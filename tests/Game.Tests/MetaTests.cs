@@ -33,8 +33,13 @@ namespace Game.Tests {
 			Int(Content.GlobalsTable, "coins").Value = coins;
 			Content.GlobalsTable.GetBool("first_time_user_experience").Value = false;
 			World.Do("click Play");
-			World.StepUntil(() => Shown("Panel_START"), 300, "start panel");
-			World.Do("frames 2");
+			Loaded("Panel_START");
+		}
+
+		/// <summary>Waits for a (re)loaded scene's object, then lets its Start run.</summary>
+		static void Loaded(string name) {
+			World.StepUntil(() => Shown(name), 300, name);
+			World.Do("frames 3");
 		}
 
 		/// <summary>Rides without steering until the crash ends the run.</summary>
@@ -79,9 +84,8 @@ namespace Game.Tests {
 			World.Do("swipe left", "frames 2");
 			Assert.Equal("Double Vision", Text("SelectName"));
 			World.Do("click SelectRider");
-			World.StepUntil(() => Shown("Panel_START"), 300, "start panel");
+			Loaded("Panel_START");
 			Assert.Equal(2, Int(Content.SettingsTable, "AvatarSelection").Value);
-			System.IO.File.WriteAllLines("/tmp/tm/dbg2.txt", Engine.LogLines.Where(l => !l.Contains("Crashlytics")).Concat(Commands.Screen()));
 			Assert.Contains(Engine.LiveObjects(), g => g.name.StartsWith("Rider_ID_AVATAR_04"));
 		}
 
@@ -106,7 +110,7 @@ namespace Game.Tests {
 			Assert.False(Shown("SpinAgain"));	// 100 coins do not pay another spin
 			Assert.Equal(2, Int(Content.GlobalsTable, "counter_avatars_collected").Value);
 			World.Do("click RidePrize");
-			World.StepUntil(() => Shown("Panel_START"), 300, "start panel");
+			Loaded("Panel_START");
 			Assert.Equal(Array.IndexOf(GameGlobals.Instance.avatars, won), Int(Content.SettingsTable, "AvatarSelection").Value);
 		}
 
@@ -258,11 +262,10 @@ namespace Game.Tests {
 			World.Do("pause");
 			Assert.Equal(new[] { "2", "3", "4" }, LocalNotifications.Scheduled.Select(s => s.Split(' ')[0]));
 			World.Do("resume", "click PrizeBack");
-			World.StepUntil(() => Shown("Panel_START"), 300, "start panel");
+			Loaded("Panel_START");
 			World.Do("click Home");
-			World.StepUntil(() => Shown("Settings"), 300, "main menu");
-			World.Do("click Settings", "click Leaderboards", "click Notifications", "pause", "resume");
-			System.IO.File.WriteAllLines("/tmp/tm/dbg.txt", Engine.LogLines.Where(l => !l.Contains("Crashlytics")).Concat(Commands.Screen()));
+			Loaded("Settings");
+			World.Do("click Settings", "frames 2", "click Leaderboards", "click Notifications", "pause", "resume");
 			Assert.True(Logged("PlayGames", "leaderboards screen: best_distance Local Player " + best));
 			Assert.Empty(LocalNotifications.Scheduled);		// switched off: cancelled, none scheduled
 

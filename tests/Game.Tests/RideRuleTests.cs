@@ -26,7 +26,7 @@ namespace Game.Tests {
 
 		[Fact]
 		public void TheWeightedPickFollowsTheWeights() {
-			World.Launch();
+			World.Clear();
 			TrackPreset none = Preset("none"), a = Preset("a"), b = Preset("b"), c = Preset("c");
 			Bracket bracket = Deal(Bracket.eDecodeType.Random, 0f, (0f, none), (10f, a), (30f, b), (60f, c));
 			Random.InitState(5);

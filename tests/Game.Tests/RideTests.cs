@@ -26,8 +26,8 @@ namespace Game.Tests {
 
 		/// <summary>Launch, main menu Play, the gameplay scene's start panel with the rider set up. A rider
 		/// who has finished the tutorial before unless firstTime.</summary>
-		public static void ToStartPanel(bool firstTime = false, int seed = 1) {
-			World.Launch(seed);
+		public static void ToStartPanel(bool firstTime = false) {
+			World.Launch();
 			World.StepUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600, "main menu");
 			if (!firstTime) Globals.GetBool("first_time_user_experience", true).Value = false;
 			World.Do("click Play");
@@ -36,8 +36,8 @@ namespace Game.Tests {
 
 		/// <summary>The start panel's ride button; without obstacles the track deals no rows (the
 		/// config's disableObstacles), so only the tiles a test places come at the rider.</summary>
-		public static void Start(bool firstTime = false, bool obstacles = true, int seed = 1) {
-			ToStartPanel(firstTime, seed);
+		public static void Start(bool firstTime = false, bool obstacles = true) {
+			ToStartPanel(firstTime);
 			if (!obstacles) GameGlobals.Instance.activeGameConfig.disableObstacles = true;
 			World.Do("click Ride");
 			Assert.Equal(eGameState.Normal, State);
@@ -237,8 +237,7 @@ namespace Game.Tests {
 
 		[Fact]
 		public void TheCameraRisesWithSpeedAndSwingsToTheCrash() {
-			// seed 21 makes this crash use both the crash camera and the slow motion
-			Ride.Start(obstacles: false, seed: 21);
+			Ride.Start(obstacles: false);
 			Transform cam = Camera.main.transform;
 			CameraConfig view = GameGlobals.Instance.activeGameConfig.cameraConfiguration;
 			World.Do("frames 30");
@@ -253,6 +252,8 @@ namespace Game.Tests {
 			Ride.Player.playerCamera.NextCamera();
 			Assert.Equal(0, GameGlobals.Instance.cameraIndex);
 
+			// the crash draws its camera at random: from this seed, the crash camera and slow motion
+			UnityEngine.Random.InitState(12);
 			Ride.Place("Barrel", 5f);
 			World.StepUntil(() => Ride.State == eGameState.Wipeout, 120, "wipeout");
 			World.StepUntil(() => Time.timeScale < 0.5f, 120, "slow motion");
