@@ -40,6 +40,7 @@ namespace Game.Tests {
 
 			PlayerPrefs.SetInt("GameGlobalsTable.BOOL.first_time_user_experience", 2);	// any non-zero reads true
 			PlayerPrefs.DeleteKey("GameGlobalsTable.FLOAT.best_distance");
+			PlayerPrefs.SetInt("GameGlobalsTable.INT.lives", 3);	// a key of a var that is not saved is left alone
 			t.GetInt("coins").Value = 1;
 			t.GetInt("lives").Value = 9;
 			t.GetFloat("best_distance").Value = 3f;

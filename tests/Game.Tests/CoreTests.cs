@@ -49,7 +49,7 @@ namespace Game.Tests {
 			World.Do("frames 60");
 			int left = Content.TimersTable.GetInt("cooldown_free_gift").Value;
 			Assert.InRange(left, 3600000 - 1100, 3600000 - 900);
-			World.Do("pause", "quit");
+			World.Do("quit");
 
 			// the player comes back ten minutes later
 			PlayerPrefs.SetString("Common.SessionEndTime", DateTime.Now.AddMinutes(-10).ToBinary().ToString());
@@ -140,7 +140,7 @@ namespace Game.Tests {
 			World.Do("frames 30");
 			Assert.True(Shown("Banners"));
 		}
-	
+
 		[Fact]
 		public void AnalyticsEventsAndCrashKeysFollowThePlay() {
 			ToMenu();

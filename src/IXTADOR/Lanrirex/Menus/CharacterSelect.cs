@@ -479,6 +479,7 @@ namespace IXTADOR.Lanrirex.Menus
 		//-----------------------
 		public void Handler_OnCharacterSelectionChanged(DataVar<int> dataVar)
 		{
+			SelectionSetUI();
 		}
 
 		//-----------------------
