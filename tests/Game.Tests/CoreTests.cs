@@ -49,19 +49,22 @@ namespace Game.Tests {
 			World.Do("frames 60");
 			int left = Content.TimersTable.GetInt("cooldown_free_gift").Value;
 			Assert.InRange(left, 3600000 - 1100, 3600000 - 900);
-			World.Do("quit");
-
-			// the player comes back ten minutes later
+			// the app goes to the background and comes back ten minutes later
+			World.Do("pause");
 			PlayerPrefs.SetString("Common.SessionEndTime", DateTime.Now.AddMinutes(-10).ToBinary().ToString());
-			PlayerPrefs.Save();
+			World.Do("resume");
+			left -= 600000;
+			Assert.InRange(Content.TimersTable.GetInt("cooldown_free_gift").Value, left - 1000, left);
+			Assert.Equal(0, Content.TimersTable.GetInt("cooldown_gift_info").Value);	// stops at zero
+			Assert.Equal(0, Content.TimersTable.GetInt("cooldown_next_quest").Value);
+
+			World.Do("quit");
 			World.Relaunch();
 			World.StepUntil(() => World.Find<MainMenu>() != null, 600, "main menu");
 			World.Do("click Settings", "frames 1");
 			Assert.Equal("Music volume: 30 %", Text("MusicVolumeValue"));
 			Assert.Equal("Music: off", Text("MusicMuteOn"));
-			Assert.InRange(Content.TimersTable.GetInt("cooldown_free_gift").Value, left - 600000 - 10000, left - 600000);
-			Assert.Equal(0, Content.TimersTable.GetInt("cooldown_gift_info").Value);
-			Assert.Equal(0, Content.TimersTable.GetInt("cooldown_next_quest").Value);
+			Assert.InRange(Content.TimersTable.GetInt("cooldown_free_gift").Value, left - 10000, left - 1);
 		}
 
 		[Fact]
