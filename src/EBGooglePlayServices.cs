@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Oblebex;
-using IXTADOR.Core;
 using IXTADOR.Lanrirex.Menus;
 using PlayGames;
 
@@ -64,12 +63,9 @@ public class EBGooglePlayServices
 		if (!CloudSaveEnabled || data == null) {
 			return;
 		}
-		PlayGamesPlatform.LoadGame(SAVE_NAME, (loaded, bytes) => {
-			if (loaded && bytes != null) {
-				EBCloudData cloud = EBCloudData.FromByteArray(bytes);
-				if (cloud != null && cloud.UnlockedCharacters != null) {
-					data.Merge(cloud);
-				}
+		ReadCloud(SAVE_NAME, (cloud) => {
+			if (cloud != null) {
+				data.Merge(cloud);
 			}
 			PlayGamesPlatform.SaveGame(SAVE_NAME, data.ToByteArray(), (saved) => {
 				if (!saved) { Debug.LogWarning("Cloud save failed"); }
@@ -82,14 +78,21 @@ public class EBGooglePlayServices
 	/// </summary>
 	public void StartCloudLoad(string name)
 	{
-		PlayGamesPlatform.LoadGame(name, (loaded, bytes) => {
-			if (!loaded || bytes == null) {
-				return;
-			}
-			EBCloudData cloud = EBCloudData.FromByteArray(bytes);
-			if (cloud != null && cloud.UnlockedCharacters != null) {
+		ReadCloud(name, (cloud) => {
+			if (cloud != null) {
 				cloud.WriteToLocalData();
 			}
+		});
+	}
+
+	/// <summary>
+	/// Reads the named save; onRead gets null when there is none or it holds no usable data.
+	/// </summary>
+	void ReadCloud(string name, Action<EBCloudData> onRead)
+	{
+		PlayGamesPlatform.LoadGame(name, (loaded, bytes) => {
+			EBCloudData cloud = loaded && bytes != null ? EBCloudData.FromByteArray(bytes) : null;
+			onRead(cloud != null && cloud.UnlockedCharacters != null ? cloud : null);
 		});
 	}
 

@@ -1,5 +1,5 @@
 // Stand-in for the Play Games services platform: local sign-in, cloud saves (files in the persistent
-// data folder), achievements, leaderboards and their screens, every call reported and kept.
+// data folder), achievements, leaderboards and their screens, every call reported.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,16 +9,12 @@ using UnityEngine;
 namespace PlayGames {
 	public static class PlayGamesPlatform {
 		const string Player = "Local Player";
-		static readonly List<string> reports = new List<string>();
 		static readonly Dictionary<string, double> achievements = new Dictionary<string, double>();
 		static readonly Dictionary<string, long> bestScores = new Dictionary<string, long>();
 
 		static PlayGamesPlatform() {
-			Engine.Resetting += () => { reports.Clear(); achievements.Clear(); bestScores.Clear(); IsSignedIn = false; };
+			Engine.Resetting += () => { achievements.Clear(); bestScores.Clear(); IsSignedIn = false; };
 		}
-
-		/// <summary>Every call as reported.</summary>
-		public static List<string> Reports { get { return reports; } }
 
 		public static bool IsSignedIn { get; private set; }
 
@@ -116,7 +112,6 @@ namespace PlayGames {
 		}
 
 		static void Report(string line) {
-			reports.Add(line);
 			Engine.Log("PlayGames", line);
 		}
 	}

@@ -5,14 +5,10 @@ using UnityEngine;
 
 namespace Store {
 	public static class AppStore {
-		static readonly List<string> requests = new List<string>();
 		static readonly HashSet<string> payable = new HashSet<string>();
 		static readonly List<string> owned = new List<string>();
 
-		static AppStore() { Engine.Resetting += () => { requests.Clear(); payable.Clear(); owned.Clear(); }; }
-
-		/// <summary>Every request as reported.</summary>
-		public static List<string> Requests { get { return requests; } }
+		static AppStore() { Engine.Resetting += () => { payable.Clear(); owned.Clear(); }; }
 
 		/// <summary>For a test's own call only: the store will take payment when this sku is bought.</summary>
 		public static void TakePaymentFor(string sku) { payable.Add(sku); }
@@ -33,7 +29,6 @@ namespace Store {
 		}
 
 		static void Report(string line) {
-			requests.Add(line);
 			Engine.Log("Store", line);
 		}
 	}

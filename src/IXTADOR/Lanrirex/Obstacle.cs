@@ -1,4 +1,4 @@
-using System.Collections;
+using Oblebex;
 using UnityEngine;
 
 namespace IXTADOR.Lanrirex {
@@ -42,15 +42,14 @@ namespace IXTADOR.Lanrirex {
 		/// </summary>
 		public void ImpactEvent(float seconds) {
 			StopAllCoroutines();
-			StartCoroutine(ComeToRest(seconds));
+			StartCoroutine(GeneralUtil.ExecuteActionAfterTime(seconds, () => Still(true)));
 		}
 
-		IEnumerator ComeToRest(float seconds) {
-			yield return new WaitForSeconds(seconds);
+		void Still(bool kinematic) {
 			if (m_Body != null) {
 				m_Body.velocity = Vector3.zero;
 				m_Body.angularVelocity = Vector3.zero;
-				m_Body.isKinematic = true;
+				m_Body.isKinematic = kinematic;
 			}
 		}
 
@@ -66,11 +65,7 @@ namespace IXTADOR.Lanrirex {
 				transform.localPosition = m_RestPosition;
 				transform.localRotation = m_RestRotation;
 			}
-			if (m_Body != null) {
-				m_Body.velocity = Vector3.zero;
-				m_Body.angularVelocity = Vector3.zero;
-				m_Body.isKinematic = m_RestKinematic;
-			}
+			Still(m_RestKinematic);
 		}
 	}
 }

@@ -19,16 +19,6 @@ namespace IXTADOR.Lanrirex.Banners {
 
 		public BannerEntry[] banners;
 
-		/// <summary>
-		/// Where the banners are placed; this object when empty.
-		/// </summary>
-		public Transform bannerParent;
-
-		/// <summary>
-		/// The panel that holds the banners, closed by ClosePanel; this object when empty.
-		/// </summary>
-		public GameObject panelRef;
-
 		List<GameItemUI> shown = new List<GameItemUI>();
 
 		void OnEnable() {
@@ -49,8 +39,7 @@ namespace IXTADOR.Lanrirex.Banners {
 			if (entry == null || entry.prefab == null || entry.config == null) {
 				return;
 			}
-			Transform parent = bannerParent != null ? bannerParent : transform;
-			GameObject go = (GameObject)Instantiate(entry.prefab.gameObject, parent);
+			GameObject go = (GameObject)Instantiate(entry.prefab.gameObject, transform);
 			go.name = "Banner_" + entry.config.id;
 			GameItemUI banner = go.GetComponent<GameItemUI>();
 			banner.containerRef = this;
@@ -133,7 +122,7 @@ namespace IXTADOR.Lanrirex.Banners {
 		/// Closes the panel that holds the banners.
 		/// </summary>
 		public void ClosePanel() {
-			(panelRef != null ? panelRef : gameObject).SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 using IXTADOR.Core;
 using Store;
 
@@ -14,13 +13,7 @@ namespace IXTADOR.Lanrirex.IAPSystem {
 		/// Buys the avatar with that id; onDone(success, error) carries the store's answer.
 		/// </summary>
 		public void PurchaseAvatar(string avatarId, Action<bool, string> onDone) {
-			AvatarConfig avatar = null;
-			foreach (AvatarConfig config in GameGlobals.Instance.avatars) {
-				if (config.id == avatarId) {
-					avatar = config;
-					break;
-				}
-			}
+			AvatarConfig avatar = Array.Find(GameGlobals.Instance.avatars, a => a.id == avatarId);
 			if (avatar == null || string.IsNullOrEmpty(avatar.googleSku)) {
 				onDone(false, "No store product for " + avatarId);
 				return;

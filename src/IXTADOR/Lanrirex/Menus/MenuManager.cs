@@ -1,10 +1,10 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using IXTADOR.Core;
 using IXTADOR.Core.Data;
+using Oblebex;
 
 namespace IXTADOR.Lanrirex.Menus {
 	/// <summary>
@@ -192,21 +192,18 @@ namespace IXTADOR.Lanrirex.Menus {
 		/// </summary>
 		public void ScheduleLoadingOverlayTimeout(float seconds, Action action) {
 			CancelLoadingOverlayTimeout();
-			loadingTimeout = StartCoroutine(LoadingOverlayTimeout(seconds, action));
+			loadingTimeout = StartCoroutine(GeneralUtil.ExecuteActionAfterTime(seconds, () => {
+				loadingTimeout = null;
+				if (action != null) {
+					action();
+				}
+			}));
 		}
 
 		public void CancelLoadingOverlayTimeout() {
 			if (loadingTimeout != null) {
 				StopCoroutine(loadingTimeout);
 				loadingTimeout = null;
-			}
-		}
-
-		IEnumerator LoadingOverlayTimeout(float seconds, Action action) {
-			yield return new WaitForSeconds(seconds);
-			loadingTimeout = null;
-			if (action != null) {
-				action();
 			}
 		}
 
