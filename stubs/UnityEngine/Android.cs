@@ -20,7 +20,6 @@ namespace UnityEngine {
 
 	/// <summary>A C# object that implements a Java interface; the Java side calls its methods by name.</summary>
 	public class AndroidJavaProxy {
-		internal readonly string m_JavaInterface;
-		public AndroidJavaProxy(string javaInterface) { m_JavaInterface = javaInterface; }
+		public AndroidJavaProxy(string javaInterface) { }
 	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine {
 
 		public float speed { get => m_Speed; set => m_Speed = value; }
 		public void Play(string stateName) { m_State = stateName; m_StateTime = 0f; }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(m_State);
 
 		/// <summary>Advances the state's clock; each event whose time falls in [before, after) is sent once.</summary>
 		internal void Tick(float dt) {
@@ -31,17 +30,10 @@ namespace UnityEngine {
 		}
 	}
 
-	public struct AnimatorStateInfo {
-		readonly string m_Name;
-		internal AnimatorStateInfo(string name) { m_Name = name; }
-		public bool IsName(string name) => m_Name != null && m_Name == name;
-	}
-
 	/// <summary>The legacy animation component: remembers the clip it plays.</summary>
 	public class Animation : Behaviour {
 		[NonSerialized] string m_Playing;
 		public bool Play(string animation) { m_Playing = animation; return true; }
 		public bool isPlaying => m_Playing != null && isActiveAndEnabled;
-		public bool IsPlaying(string name) => isPlaying && m_Playing == name;
 	}
 }

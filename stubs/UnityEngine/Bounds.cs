@@ -8,7 +8,6 @@ namespace UnityEngine {
 		Vector3 m_Extents;
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; m_Extents = size * 0.5f; }
 
-		public Vector3 extents => m_Extents;
 		public Vector3 size => m_Extents * 2f;
 		public Vector3 min => center - m_Extents;
 		public Vector3 max => center + m_Extents;

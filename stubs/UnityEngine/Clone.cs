@@ -41,7 +41,6 @@ namespace UnityEngine {
 			var go = new GameObject(src.m_Name, (SceneData)null) { tag = src.tag, layer = src.layer, hideFlags = src.hideFlags };
 			go.m_ActiveSelf = src.m_ActiveSelf;
 			map[src] = go;
-			if (src.transform.GetType() != typeof(Transform)) go.AddComponent(src.transform.GetType());
 			foreach (Component c in src.components) {
 				if (c.m_Destroyed) continue;
 				if (c is Transform) { map[c] = go.transform; continue; }

@@ -20,8 +20,6 @@ namespace UnityEngine {
 		public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-			m_GameObject.SendMessage(methodName, value, options);
 
 		/// <summary>Whether it would take part in messages now: enabled (for a Behaviour) on an active object.</summary>
 		internal virtual bool IsSelfEnabled => true;
@@ -45,7 +43,7 @@ namespace UnityEngine {
 				Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!");
 				return null;
 			}
-			var co = new Coroutine(this, routine, null);
+			var co = new Coroutine(this, routine);
 			Engine.coroutines.Add(co);
 			co.Advance();
 			return co;

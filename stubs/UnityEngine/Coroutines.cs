@@ -26,8 +26,8 @@ namespace UnityEngine {
 		double resumeAt;
 		int waitFrame, waitFixed;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName) {
-			this.owner = owner; root = routine; this.methodName = methodName;
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine) {
+			this.owner = owner; root = routine;
 			stack.Push(routine);
 		}
 

@@ -59,20 +59,22 @@ namespace UnityEngine {
 			for (int i = 0; i < frames; i++) Frame(1f / 60f);
 		}
 
-		public static void Pause(bool paused) {
-			foreach (Component c in live.ToArray())
-				if (!c.m_Destroyed && c.m_GameObject.IsLive && c.m_GameObject.activeInHierarchy) Call(c, c.m_Messages.OnApplicationPause, paused);
-		}
+		public static void Pause(bool paused) => SendToLive(m => m.OnApplicationPause, paused);
 
 		public static void Quit() {
 			if (HasQuit) return;
 			HasQuit = true;
-			foreach (Component c in live.ToArray())
-				if (!c.m_Destroyed && c.m_GameObject.IsLive && c.m_GameObject.activeInHierarchy) Call(c, c.m_Messages.OnApplicationQuit);
+			SendToLive(m => m.OnApplicationQuit, null);
 			// as the player unloads everything on quit: OnDisable and OnDestroy to every live object
 			foreach (GameObject go in LiveObjects()) if (go.transform.m_Parent == null) DestroyNow(go);
 			live.RemoveAll(c => c.m_Destroyed);
 			PlayerPrefs.Save();
+		}
+
+		/// <summary>Sends one message to every live component on an active object.</summary>
+		static void SendToLive(Func<Messages, MethodInfo> pick, object arg) {
+			foreach (Component c in live.ToArray())
+				if (!c.m_Destroyed && c.m_GameObject.IsLive && c.m_GameObject.activeInHierarchy) Call(c, pick(c.m_Messages), arg);
 		}
 
 		/// <summary>Every live GameObject (loaded scenes, then DontDestroyOnLoad), active or not.</summary>
@@ -251,11 +253,7 @@ namespace UnityEngine {
 				c.m_Enabled = false;
 				Call(c, c.m_Messages.OnDisable);
 			}
-			if (!active && c is MonoBehaviour mb) StopCoroutines(mb);
-		}
-
-		static void StopCoroutines(MonoBehaviour mb) {
-			foreach (Coroutine co in coroutines) if (co.owner == mb) co.Stop();
+			if (!active && c is MonoBehaviour mb) mb.StopAllCoroutines();
 		}
 
 		// ---------------- destroy ----------------
@@ -284,7 +282,7 @@ namespace UnityEngine {
 				else go.m_Scene?.roots.Remove(go);
 				foreach (GameObject g in all) {
 					g.m_Destroyed = true;
-					foreach (Component c in g.components) { c.m_Destroyed = true; if (c is MonoBehaviour mb) StopCoroutines(mb); }
+					foreach (Component c in g.components) { c.m_Destroyed = true; if (c is MonoBehaviour mb) mb.StopAllCoroutines(); }
 				}
 			} else if (o is Transform) {
 				Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
@@ -293,20 +291,26 @@ namespace UnityEngine {
 				if (c.m_Awoken) Call(c, c.m_Messages.OnDestroy);
 				c.m_Destroyed = true;
 				c.m_GameObject.components.Remove(c);
-				if (c is MonoBehaviour mb) StopCoroutines(mb);
+				if (c is MonoBehaviour mb) mb.StopAllCoroutines();
 			} else {
 				o.m_Destroyed = true;
 			}
 		}
 
 		// ---------------- find ----------------
-		/// <summary>Components (or GameObjects) of a type on the active objects of the loaded scenes.</summary>
-		internal static IEnumerable<Object> FindAll(Type type) {
-			foreach (GameObject go in LiveObjects()) {
-				if (!go.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(go)) { yield return go; continue; }
-				foreach (Component c in go.components.ToArray()) if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
-			}
+		/// <summary>Components (or GameObjects) of a type on the active objects of the loaded scenes (then DontDestroyOnLoad),
+		/// in hierarchy order, collected in one walk.</summary>
+		internal static List<Object> FindAll(Type type) {
+			var found = new List<Object>();
+			foreach (SceneData s in scenes) if (s.loaded) foreach (GameObject r in s.roots) FindIn(r, type, found);
+			foreach (GameObject r in dontDestroyScene.roots) FindIn(r, type, found);
+			return found;
+		}
+		static void FindIn(GameObject go, Type type, List<Object> found) {
+			if (go.m_Destroyed || !go.m_ActiveSelf) return;   // below an inactive object nothing is active in the hierarchy
+			if (type.IsInstanceOfType(go)) found.Add(go);
+			else foreach (Component c in go.components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) found.Add(c);
+			foreach (Transform t in go.transform.m_Children) FindIn(t.m_GameObject, type, found);
 		}
 
 		// ---------------- scenes ----------------
@@ -327,7 +331,6 @@ namespace UnityEngine {
 			pendingLoads.Clear();
 			foreach (AsyncOperation op in ops) {
 				LoadNow(op.sceneName, op.mode);
-				op.progress = 1f;
 				op.isDone = true;
 			}
 		}

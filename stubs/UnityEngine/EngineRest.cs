@@ -18,10 +18,9 @@ namespace UnityEngine {
 		static void TickAnimationAndAudio() {
 			var animators = new List<Animator>();
 			var sources = new List<AudioSource>();
-			foreach (GameObject go in LiveObjects()) {
-				if (!go.activeInHierarchy) continue;
-				animators.AddRange(go.GetComponents<Animator>());
-				sources.AddRange(go.GetComponents<AudioSource>());
+			foreach (Object o in FindAll(typeof(Behaviour))) {
+				if (o is Animator a) animators.Add(a);
+				else if (o is AudioSource s) sources.Add(s);
 			}
 			foreach (Animator a in animators) if (a != null && a.isActiveAndEnabled) a.Tick(Time.deltaTime);
 			foreach (AudioSource s in sources) if (s != null && s.isActiveAndEnabled) s.Tick(Time.unscaledDeltaTime);

@@ -11,17 +11,14 @@ namespace UnityEngine.EventSystems {
 		public static EventSystem current {
 			get {
 				EventSystem found = null;
-				foreach (GameObject go in Engine.LiveObjects())
-					if (go.activeInHierarchy)
-						foreach (EventSystem es in go.GetComponents<EventSystem>()) if (es.enabled) found = es;
+				foreach (EventSystem es in Engine.FindAll(typeof(EventSystem))) if (es.enabled) found = es;
 				return found;
 			}
 		}
 	}
 
 	public class BaseEventData {
-		protected readonly EventSystem m_EventSystem;
-		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+		public BaseEventData(EventSystem eventSystem) { }
 	}
 
 	public class PointerEventData : BaseEventData {

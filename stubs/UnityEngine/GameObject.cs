@@ -1,14 +1,13 @@
 // Stand-in for the Unity engine (UnityEngine): GameObject, a named, tagged, layered holder of components.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine {
 	public sealed class GameObject : Object {
 		[NonSerialized] internal readonly List<Component> components = new List<Component>();
 		[NonSerialized] internal bool m_ActiveSelf = true;
 		[NonSerialized] internal SceneData m_Scene;   // meaningful for roots only; null: a prefab/asset in no scene
-		[NonSerialized] Transform m_Transform;
+		[NonSerialized] readonly Transform m_Transform;
 		public string tag = "Untagged";
 		public int layer;
 
@@ -29,7 +28,6 @@ namespace UnityEngine {
 		public bool activeInHierarchy {
 			get { for (Transform t = m_Transform; t != null; t = t.m_Parent) if (!t.m_GameObject.m_ActiveSelf) return false; return true; }
 		}
-		public Scene scene => new Scene(Root.m_Scene);
 		internal GameObject Root { get { Transform t = m_Transform; while (t.m_Parent != null) t = t.m_Parent; return t.m_GameObject; } }
 		/// <summary>In a loaded scene (or DontDestroyOnLoad) and not destroyed: it gets messages.</summary>
 		internal bool IsLive => !m_Destroyed && Root.m_Scene != null && Root.m_Scene.loaded;
@@ -50,15 +48,7 @@ namespace UnityEngine {
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public Component AddComponent(Type type) {
-			if (typeof(Transform).IsAssignableFrom(type)) {
-				if (type == m_Transform.GetType()) return m_Transform;
-				var nt = (Transform)Activator.CreateInstance(type, true);   // e.g. RectTransform replaces Transform
-				nt.m_GameObject = this;
-				nt.TakeOver(m_Transform);
-				components[0] = nt;
-				m_Transform = nt;
-				return nt;
-			}
+			if (type == typeof(Transform)) return m_Transform;
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = this;
 			components.Add(c);
@@ -111,7 +101,6 @@ namespace UnityEngine {
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError($"SendMessage {methodName} has no receiver!");
 		}
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
 		/// <summary>The first active object with this name in the loaded scenes.</summary>
 		public static GameObject Find(string name) {

@@ -63,7 +63,7 @@ namespace UnityEngine {
 		public static T[] FindObjectsOfType<T>() where T : Object => (T[])FindObjectsOfType(typeof(T));
 		/// <summary>Components (or GameObjects) of the type on active objects of the loaded scenes; the array's element type is `type`.</summary>
 		public static Object[] FindObjectsOfType(Type type) {
-			var found = new List<Object>(Engine.FindAll(type));
+			List<Object> found = Engine.FindAll(type);
 			var arr = (Object[])Array.CreateInstance(type, found.Count);
 			for (int i = 0; i < arr.Length; i++) arr[i] = found[i];
 			return arr;
@@ -73,7 +73,6 @@ namespace UnityEngine {
 	public class ScriptableObject : Object {
 		public static ScriptableObject CreateInstance(Type type) {
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
-			so.m_Name = "";
 			Engine.SendCreated(so);
 			return so;
 		}

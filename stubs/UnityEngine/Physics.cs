@@ -2,7 +2,6 @@
 // gravity and push-out against solid colliders, trigger and collision enter messages, raycasts and layer masks.
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine {
 	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
@@ -54,7 +53,6 @@ namespace UnityEngine {
 		internal Collision(Collider other, ContactPoint[] contacts) { collider = other; this.contacts = contacts; }
 		public Collider collider { get; }
 		public GameObject gameObject => collider.gameObject;
-		public Rigidbody rigidbody => collider.attachedRigidbody;
 		public ContactPoint[] contacts { get; }
 	}
 
@@ -69,14 +67,12 @@ namespace UnityEngine {
 	public class Rigidbody : Component {
 		[SerializeField] float m_Mass = 1f;
 		[SerializeField] bool m_IsKinematic;
-		[SerializeField] bool m_UseGravity = true;
 		[SerializeField] RigidbodyConstraints m_Constraints;
 		[NonSerialized] Vector3 m_Velocity, m_AngularVelocity;
 		[NonSerialized] bool m_Sleeping;
 
 		public float mass { get => m_Mass; set => m_Mass = Math.Max(value, 1e-7f); }
 		public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
-		public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
 		public RigidbodyConstraints constraints { get => m_Constraints; set => m_Constraints = value; }
 		public Vector3 position { get => transform.position; set => transform.position = value; }
 		public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
@@ -112,7 +108,7 @@ namespace UnityEngine {
 
 		internal void Integrate(float dt) {
 			if (!Dynamic) return;
-			if (m_UseGravity) m_Velocity += Physics.gravity * dt;
+			m_Velocity += Physics.gravity * dt;
 			for (int i = 0; i < 3; i++) {
 				if (Frozen(i)) m_Velocity[i] = 0f;
 				if (((int)m_Constraints & (16 << i)) != 0) m_AngularVelocity[i] = 0f;
@@ -134,33 +130,24 @@ namespace UnityEngine {
 	public static class Physics {
 		public const int DefaultRaycastLayers = ~(1 << 2);
 		const float ContactOffset = 0.01f;
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+		public static readonly Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
-		sealed class PairComparer : IEqualityComparer<(Collider, Collider)> {
-			public bool Equals((Collider, Collider) x, (Collider, Collider) y) => ReferenceEquals(x.Item1, y.Item1) && ReferenceEquals(x.Item2, y.Item2);
-			public int GetHashCode((Collider, Collider) p) => RuntimeHelpers.GetHashCode(p.Item1) * 31 + RuntimeHelpers.GetHashCode(p.Item2);
-		}
-		static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>(new PairComparer());
+		// Colliders compare by reference (Object overrides == but not Equals/GetHashCode).
+		static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
 
-		internal static void Clear() { s_Touching.Clear(); gravity = new Vector3(0f, -9.81f, 0f); }
-
-		/// <summary>Enabled colliders of active objects in the loaded scenes.</summary>
-		internal static List<Collider> ActiveColliders() {
-			var list = new List<Collider>();
-			foreach (GameObject go in Engine.LiveObjects())
-				if (go.activeInHierarchy)
-					foreach (Collider c in go.GetComponents<Collider>()) if (c.enabled) list.Add(c);
-			return list;
-		}
+		internal static void Clear() => s_Touching.Clear();
 
 		/// <summary>One fixed step: integrate the bodies, push them out of solid colliders, send enter messages.</summary>
 		internal static void Step(float dt) {
+			// the bodies and the enabled colliders of active objects (integrating moves them, and changes nothing else)
 			var bodies = new List<Rigidbody>();
-			foreach (GameObject go in Engine.LiveObjects())
-				if (go.activeInHierarchy) bodies.AddRange(go.GetComponents<Rigidbody>());
+			var all = new List<Collider>();
+			foreach (Object o in Engine.FindAll(typeof(Component))) {
+				if (o is Rigidbody body) bodies.Add(body);
+				else if (o is Collider c && c.enabled) all.Add(c);
+			}
 			foreach (Rigidbody rb in bodies) rb.Integrate(dt);
 
-			List<Collider> all = ActiveColliders();
 			var owners = new Rigidbody[all.Count];
 			for (int i = 0; i < all.Count; i++) owners[i] = all[i].attachedRigidbody;
 
@@ -178,13 +165,15 @@ namespace UnityEngine {
 			}
 
 			// Detect: pairs (one with a rigidbody) that touch now and did not before.
-			var touching = new HashSet<(Collider, Collider)>(new PairComparer());
+			var touching = new HashSet<(Collider, Collider)>();
 			var entered = new List<(Collider a, Collider b, Vector3 normal, Vector3 point)>();
+			var bounds = new Bounds[all.Count];
+			for (int i = 0; i < all.Count; i++) bounds[i] = all[i].bounds;
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++) {
 					if (owners[i] == null && owners[j] == null) continue;
 					if (owners[i] != null && ReferenceEquals(owners[i], owners[j])) continue;
-					if (!Penetration(all[i].bounds, all[j].bounds, ContactOffset, null, out Vector3 normal, out _, out Vector3 point)) continue;
+					if (!Penetration(bounds[i], bounds[j], ContactOffset, null, out Vector3 normal, out _, out Vector3 point)) continue;
 					var pair = (all[i], all[j]);
 					touching.Add(pair);
 					if (!s_Touching.Contains(pair) && !s_Touching.Contains((all[j], all[i]))) entered.Add((all[i], all[j], normal, point));
@@ -232,8 +221,8 @@ namespace UnityEngine {
 			Vector3 o = ray.origin, d = ray.direction.normalized;
 			float best = maxDistance;
 			bool found = false;
-			foreach (Collider c in ActiveColliders()) {
-				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
+			foreach (Collider c in Engine.FindAll(typeof(Collider))) {
+				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				Bounds b = c.bounds;
 				Vector3 min = b.min, max = b.max;
 				float tIn = float.NegativeInfinity, tOut = float.PositiveInfinity;
@@ -261,8 +250,6 @@ namespace UnityEngine {
 	}
 
 	public struct LayerMask {
-		/// <summary>Unity's built-in layer names and those the host named with Engine.NameLayer ("" when unnamed).</summary>
-		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? Engine.LayerNames[layer] ?? "" : "";
 		/// <summary>The layer of that name; -1 when none has it.</summary>
 		public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(Engine.LayerNames, layerName);
 	}

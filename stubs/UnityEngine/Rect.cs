@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine {
 	[Serializable]
-	public struct Rect : IEquatable<Rect> {
+	public struct Rect {
 		public float x, y, width, height;
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
@@ -14,12 +14,6 @@ namespace UnityEngine {
 
 		// Unity's Contains: min edges inclusive, max edges exclusive
 		public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-
-		public static bool operator ==(Rect a, Rect b) => a.Equals(b);
-		public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
-		public bool Equals(Rect o) => x == o.x && y == o.y && width == o.width && height == o.height;
-		public override bool Equals(object o) => o is Rect r && Equals(r);
-		public override int GetHashCode() => HashCode.Combine(x, y, width, height);
 		public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
 	}
 }

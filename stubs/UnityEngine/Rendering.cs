@@ -5,26 +5,24 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public class Camera : Behaviour {
+		/// <summary>Unity's default background colour, which Render clears to.</summary>
+		static readonly Color BackgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
 		[SerializeField] float m_FieldOfView = 60f;
-		[SerializeField] Color m_BackgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
 		[SerializeField] RenderTexture m_TargetTexture;
 
 		public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = Mathf.Clamp(value, 1e-5f, 179f); }
-		public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
 		public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
 
 		/// <summary>The enabled camera on an active object tagged MainCamera.</summary>
 		public static Camera main {
 			get {
-				foreach (GameObject go in Engine.LiveObjects())
-					if (go.activeInHierarchy && go.CompareTag("MainCamera"))
-						foreach (Camera c in go.GetComponents<Camera>()) if (c.enabled) return c;
+				foreach (Camera c in Engine.FindAll(typeof(Camera))) if (c.enabled && c.CompareTag("MainCamera")) return c;
 				return null;
 			}
 		}
 
 		/// <summary>Renders into the target texture: with no scene drawing here, that is the cleared background.</summary>
-		public void Render() { if (m_TargetTexture != null) m_TargetTexture.Fill(m_BackgroundColor); }
+		public void Render() { if (m_TargetTexture != null) m_TargetTexture.Fill(BackgroundColor); }
 	}
 
 	public class Light : Behaviour {
@@ -62,16 +60,10 @@ namespace UnityEngine {
 		readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 
 		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-		public Material(Material source) {
-			shader = source.shader; color = source.color; name = source.name;
-			foreach (var kv in source.m_Textures) m_Textures[kv.Key] = kv.Value;
-		}
 
 		public Shader shader { get; set; }
 		public Color color { get; set; } = Color.white;
-		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 		public void SetTexture(string name, Texture value) => m_Textures[name] = value;
-		public Texture GetTexture(string name) => m_Textures.TryGetValue(name, out Texture t) ? t : null;
 	}
 
 	public class Mesh : Object {
@@ -98,18 +90,9 @@ namespace UnityEngine {
 	public class Renderer : Component {
 		[SerializeField] bool m_IsEnabled = true;
 		[SerializeField] Material m_Material;
-		[NonSerialized] bool m_Instanced;
 
 		public bool enabled { get => m_IsEnabled; set => m_IsEnabled = value; }
-		public Material sharedMaterial { get => m_Material; set { m_Material = value; m_Instanced = false; } }
-		/// <summary>This renderer's own copy of the shared material, made on first use as in Unity.</summary>
-		public Material material {
-			get {
-				if (!m_Instanced && m_Material != null) { m_Material = new Material(m_Material) { name = m_Material.name + " (Instance)" }; m_Instanced = true; }
-				return m_Material;
-			}
-			set => sharedMaterial = value;
-		}
+		public Material sharedMaterial { get => m_Material; set => m_Material = value; }
 	}
 
 	public class MeshRenderer : Renderer { }

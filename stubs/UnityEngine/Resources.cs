@@ -6,9 +6,7 @@ namespace UnityEngine {
 		public static Object Load(string path) => Engine.resources.TryGetValue(path, out Object o) && o ? o : null;
 		public static Object Load(string path, Type systemTypeInstance) {
 			Object o = Load(path);
-			if (o is GameObject go && typeof(Component).IsAssignableFrom(systemTypeInstance)) return go.GetComponent(systemTypeInstance);
 			return o != null && systemTypeInstance.IsInstanceOfType(o) ? o : null;
 		}
-		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine {
 		internal string sceneName;
 		internal LoadSceneMode mode;
 		public bool isDone { get; internal set; }
-		public float progress { get; internal set; }
 	}
 }
 
@@ -26,7 +25,6 @@ namespace UnityEngine.SceneManagement {
 		internal readonly SceneData data;
 		internal Scene(SceneData data) { this.data = data; }
 		public string name => data?.name;
-		public GameObject[] GetRootGameObjects() => data?.roots.ToArray() ?? new GameObject[0];
 		public static bool operator ==(Scene a, Scene b) => a.data == b.data;
 		public static bool operator !=(Scene a, Scene b) => a.data != b.data;
 		public override bool Equals(object o) => o is Scene s && s.data == data;

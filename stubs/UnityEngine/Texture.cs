@@ -15,8 +15,6 @@ namespace UnityEngine {
 
 		public virtual int width => m_Width;
 		public virtual int height => m_Height;
-		/// <summary>Counts the uploads (Apply) of the texture's pixels.</summary>
-		public uint updateCount { get; internal set; }
 
 		internal void Allocate(int w, int h) { m_Width = w; m_Height = h; m_Pixels = new Color[w * h]; }
 	}
@@ -26,7 +24,7 @@ namespace UnityEngine {
 		/// <summary>The render texture that ReadPixels reads (null: the screen).</summary>
 		public static RenderTexture active { get; set; }
 
-		internal void Fill(Color c) { Array.Fill(m_Pixels, c); updateCount++; }
+		internal void Fill(Color c) => Array.Fill(m_Pixels, c);
 	}
 
 	public class Texture2D : Texture {
@@ -35,7 +33,6 @@ namespace UnityEngine {
 
 		public TextureFormat format { get; }
 
-		public Color GetPixel(int x, int y) => m_Pixels[Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1)];
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = color; }
 
 		/// <summary>Copies the source rect of RenderTexture.active (the black screen when none) to (destX, destY).</summary>
@@ -51,7 +48,8 @@ namespace UnityEngine {
 				}
 		}
 
-		public void Apply() => updateCount++;
+		/// <summary>Uploads the pixels to the GPU in Unity; nothing to do here.</summary>
+		public void Apply() { }
 
 		/// <summary>A PNG file of the pixels (RGB for RGB24, RGBA otherwise), top row first.</summary>
 		public byte[] EncodeToPNG() {
@@ -115,9 +113,6 @@ namespace UnityEngine {
 
 	public sealed class Sprite : Object {
 		Sprite() { }
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-			new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture != null ? texture.name : "" };
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): Time, advanced by the Engine's frames.
 namespace UnityEngine {
 	public static class Time {
-		static double s_Time, s_Unscaled, s_FixedTime;
+		static double s_Time, s_FixedTime;
 		static float s_Delta, s_UnscaledDelta;
 		static bool s_InFixed;
 		static float s_TimeScale = 1f, s_FixedDelta = 0.02f;
@@ -20,12 +20,11 @@ namespace UnityEngine {
 			s_UnscaledDelta = dt;
 			s_Delta = dt * s_TimeScale;
 			s_Time += s_Delta;
-			s_Unscaled += dt;
 		}
 		internal static void BeginFixedStep() { s_InFixed = true; s_FixedTime += s_FixedDelta; }
 		internal static void EndFixedStep() => s_InFixed = false;
 		internal static void Reset() {
-			s_Time = s_Unscaled = s_FixedTime = 0; s_Delta = s_UnscaledDelta = 0f; s_InFixed = false;
+			s_Time = s_FixedTime = 0; s_Delta = s_UnscaledDelta = 0f; s_InFixed = false;
 			s_TimeScale = 1f; s_FixedDelta = 0.02f; frameCount = 0;
 		}
 	}

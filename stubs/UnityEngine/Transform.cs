@@ -13,15 +13,6 @@ namespace UnityEngine {
 		[NonSerialized] internal Transform m_Parent;
 		[NonSerialized] internal readonly List<Transform> m_Children = new List<Transform>();
 
-		internal void TakeOver(Transform old) {
-			m_LocalPosition = old.m_LocalPosition; m_LocalRotation = old.m_LocalRotation; m_LocalScale = old.m_LocalScale;
-			m_Parent = old.m_Parent;
-			if (m_Parent != null) m_Parent.m_Children[m_Parent.m_Children.IndexOf(old)] = this;
-			m_Children.AddRange(old.m_Children);
-			foreach (Transform c in m_Children) c.m_Parent = this;
-			old.m_Children.Clear();
-		}
-
 		public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
 		public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value.normalized; }
 		public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
@@ -43,9 +34,11 @@ namespace UnityEngine {
 
 		public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 		public Vector3 InverseTransformPoint(Vector3 p) {
-			Vector3 l = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
-			return new Vector3(s.x != 0f ? l.x / s.x : 0f, s.y != 0f ? l.y / s.y : 0f, s.z != 0f ? l.z / s.z : 0f);
+			return Divide(Quaternion.Inverse(rotation) * (p - position), lossyScale);
 		}
+		/// <summary>Component-wise a / b, 0 where b is 0.</summary>
+		static Vector3 Divide(Vector3 a, Vector3 b) =>
+			new Vector3(b.x != 0f ? a.x / b.x : 0f, b.y != 0f ? a.y / b.y : 0f, b.z != 0f ? a.z / b.z : 0f);
 
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) {
 			Quaternion q = Quaternion.Euler(eulers);
@@ -81,8 +74,7 @@ namespace UnityEngine {
 			else { m_GameObject.m_Scene = oldScene; oldScene?.roots.Add(m_GameObject); }
 			if (worldPositionStays) {
 				position = pos; rotation = rot;
-				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-				m_LocalScale = new Vector3(ps.x != 0f ? scale.x / ps.x : 0f, ps.y != 0f ? scale.y / ps.y : 0f, ps.z != 0f ? scale.z / ps.z : 0f);
+				m_LocalScale = Divide(scale, p == null ? Vector3.one : p.lossyScale);
 			}
 			if (wasLive || m_GameObject.IsLive) Engine.Refresh(m_GameObject);
 		}

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's UI (UnityEngine.UI): selectables — Button (onClick, clicked by a submit) and
-// Slider (value clamped to its range, onValueChanged).
+// Slider (value clamped to its range).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -24,24 +24,18 @@ namespace UnityEngine.UI {
 	}
 
 	public class Slider : Selectable {
-		[Serializable] public class SliderEvent : UnityEvent<float> { }
-
 		[SerializeField] float m_MinValue = 0f;
 		[SerializeField] float m_MaxValue = 1f;
 		[SerializeField] float m_Value;
-		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
 		public float minValue { get => m_MinValue; set => m_MinValue = value; }
 		public float maxValue { get => m_MaxValue; set => m_MaxValue = value; }
-		public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		/// <summary>Clamped to [minValue, maxValue]; a change is reported to onValueChanged.</summary>
+		/// <summary>Clamped to [minValue, maxValue].</summary>
 		public float value {
 			get => m_Value;
 			set {
 				float v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
-				if (v == m_Value) return;
-				m_Value = v;
-				m_OnValueChanged.Invoke(v);
+				if (v != m_Value) m_Value = v;   // an equal value is kept as it is (0 stays 0 when set to -0)
 			}
 		}
 	}
