@@ -17,7 +17,7 @@ public static class BootScenes {
 	}
 
 	public static void Loading() {
-		var canvas = Ui.Canvas("LoadingScreen");
+		var canvas = Ui.Node("LoadingScreen");
 		Ui.Text(canvas.transform, "LoadingTitle", "Loading...");
 		Ui.Text(canvas.transform, "LoadingTip", "Tip: swipe up or down to change lanes");
 	}

@@ -41,6 +41,7 @@ public static class Content {
 		BuildAvatars();
 		BuildBanners();
 		BuildResources();
+		Tiles.Build();
 		Engine.RegisterScene("Boot", BootScenes.Boot);
 		Engine.RegisterScene("Loading", BootScenes.Loading);
 		Engine.RegisterScene("Services", BootScenes.Services);
@@ -215,20 +216,14 @@ public static class Content {
 		};
 	}
 
-	static GameObject Node(string name, GameObject parent) {
-		var go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
-		return go;
-	}
-
 	/// <summary>The rider: Animator, a Head with its helmetAttach point, and a ragdoll child.</summary>
 	static GameObject RiderPrefab(string name) {
 		var rider = Engine.CreatePrefab(name);
 		rider.AddComponent<Animator>();
-		var body = Node("Body", rider);
+		var body = Ui.Node("Body", rider.transform);
 		body.AddComponent<SkinnedMeshRenderer>();
-		Node("helmetAttach", Node("Head", body)).transform.localPosition = new Vector3(0f, 0.2f, 0f);
-		var ragdoll = Node("Ragdoll", rider);
+		Ui.Node("helmetAttach", Ui.Node("Head", body.transform).transform).transform.localPosition = new Vector3(0f, 0.2f, 0f);
+		var ragdoll = Ui.Node("Ragdoll", rider.transform);
 		ragdoll.tag = "ragdoll";
 		ragdoll.AddComponent<Rigidbody>().mass = 60f;
 		ragdoll.AddComponent<BoxCollider>().size = new Vector3(0.5f, 1.7f, 0.5f);

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using IXTADOR.Core;
 using IXTADOR.Core.Data;
-using IXTADOR.Lanrirex;
 using IXTADOR.Lanrirex.Banners;
 using IXTADOR.Lanrirex.GameItems;
 using IXTADOR.Lanrirex.Menus;
@@ -19,7 +18,7 @@ public static class GameplayMenus {
 		return Ui.Panel(menus.transform, id, active).transform;
 	}
 
-	static UIDataTableGetInt Int(Transform parent, string name, string refId, string format, DataTable table = null) {
+	internal static UIDataTableGetInt Int(Transform parent, string name, string refId, string format, DataTable table = null) {
 		var show = Ui.Text(parent, name).gameObject.AddComponent<UIDataTableGetInt>();
 		show.refId = refId;
 		show.refTable = table;
@@ -27,20 +26,28 @@ public static class GameplayMenus {
 		return show;
 	}
 
-	static void Float(Transform parent, string name, string refId, string prefix) {
+	internal static void Float(Transform parent, string name, string refId, string prefix) {
 		var show = Ui.Tmp(parent, name).gameObject.AddComponent<UIDataTableGetFloat>();
 		show.refId = refId;
 		show.PrefixWith = prefix;
 	}
 
-	static void Str(Transform parent, string name, string refId, DataTable table) {
+	static void Str(Transform parent, string name, string refId) {
 		var show = Ui.Text(parent, name).gameObject.AddComponent<UIDataTableGetString>();
 		show.refId = refId;
-		show.refTable = table;
+		show.refTable = Content.UITable;
 	}
 
 	static Button GoTo(Transform parent, string name, string panel, string label) {
 		return Ui.Button(parent, name, () => menus.GoToPanel(panel), label);
+	}
+
+	/// <summary>Banner coins (award_coins) tick into the wallet.</summary>
+	internal static void Award(GameObject wallet) {
+		var award = wallet.AddComponent<UIDataTableAwardInt>();
+		award.refId = "coins";
+		award.refIdAward = "award_coins";
+		award.awardTickTime = 0.05f;
 	}
 
 	static void ToMainMenu() {
@@ -99,8 +106,8 @@ public static class GameplayMenus {
 		Transform p = Panel("Panel_START", true);
 		Ui.Text(p, "StartTitle", "Ready to ride?");
 		Ui.Node("RiderPortrait", p).AddComponent<RawImage>().texture = riderPortrait;
-		Str(p, "RiderName", "UI_SelectionAvatarName", Content.UITable);
-		Str(p, "QuestInfo", "UI_QuestDescription", Content.UITable);
+		Str(p, "RiderName", "UI_SelectionAvatarName");
+		Str(p, "QuestInfo", "UI_QuestDescription");
 		Int(p, "StartCoins", "coins", "Coins: ##");
 		Float(p, "StartBest", "best_distance", "Best: ");
 		Ui.Button(p, "Ride", menus.OnPlayClicked, "RIDE");
@@ -132,7 +139,7 @@ public static class GameplayMenus {
 
 		Alert(p, "NewBestAlert", "UI_DisplayBestDistance", "NEW BEST DISTANCE!");
 		Transform quest = Alert(p, "QuestAlert", "UI_DisplayNotification", null);
-		Str(quest, "QuestNote", "UI_QuestDescription", Content.UITable);
+		Str(quest, "QuestNote", "UI_QuestDescription");
 		Int(quest, "QuestCount", "UI_QuestCounter", "Progress: ##", Content.UITable);
 		Int(quest, "QuestGoal", "UI_QuestTarget", "of ##", Content.UITable);
 		Ui.Button(p, "Pause", menus.OnPauseClicked, "II");
@@ -141,7 +148,7 @@ public static class GameplayMenus {
 	static void Pause() {
 		Transform p = Panel("Overlay_PAUSE");
 		Ui.Text(p, "PausedTitle", "Paused");
-		Str(p, "PauseQuest", "UI_QuestDescription", Content.UITable);
+		Str(p, "PauseQuest", "UI_QuestDescription");
 		Ui.Button(p, "Resume", menus.OnPauseClicked, "Resume");
 		Ui.Button(p, "QuitRide", ToMainMenu, "Quit");
 	}
@@ -159,10 +166,7 @@ public static class GameplayMenus {
 		tick.refId = "UI_CoinsShown";
 		tick.refIdTarget = "coins";
 		tick.tickTime = 0.02f;
-		var award = wallet.AddComponent<UIDataTableAwardInt>();
-		award.refId = "coins";
-		award.refIdAward = "award_coins";
-		award.awardTickTime = 0.05f;
+		Award(wallet);
 		var giftTimer = Ui.Text(p, "GiftTimer").gameObject.AddComponent<UIDataTableGetIntTimer>();
 		giftTimer.refTable = Content.TimersTable;
 		giftTimer.refId = "cooldown_free_gift";
@@ -259,8 +263,8 @@ public static class GameplayMenus {
 		select.shadowPrefab = Tiles.Shadow;
 		select.lockedMtl = new Material(Shader.Find("Unlit/Locked")) { name = "Locked" };
 
-		Str(p, "SelectName", "UI_SelectionAvatarName", Content.UITable);
-		Str(p, "SelectStatus", "UI_SelectionAvatarStatus", Content.UITable);
+		Str(p, "SelectName", "UI_SelectionAvatarName");
+		Str(p, "SelectStatus", "UI_SelectionAvatarStatus");
 		int count = Content.Avatars.Length;
 		var names = Ui.Tmp(p, "SelectIndexName").gameObject.AddComponent<UIDataTableIndexString>();
 		var faces = Ui.Image(p, "SelectPortrait").gameObject.AddComponent<UIDataTableIndexImage>();

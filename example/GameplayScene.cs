@@ -26,7 +26,6 @@ public static class GameplayScene {
 	}
 
 	public static void Build() {
-		Tiles.Build();
 		Ui.Node("Directional Light").AddComponent<Light>().intensity = 1f;
 		Ui.Node("Character Light").AddComponent<Light>().intensity = 1.2f;
 

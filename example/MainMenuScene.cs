@@ -43,7 +43,7 @@ public static class MainMenuScene {
 	}
 
 	public static void Build() {
-		var canvas = Ui.Canvas("MainMenuCanvas");
+		var canvas = Ui.Node("MainMenuCanvas");
 		Transform root = canvas.transform;
 		var menu = canvas.AddComponent<MainMenu>();
 		canvas.AddComponent<AudioControl>().audioEventRef = Content.MenuMusic;
@@ -51,17 +51,8 @@ public static class MainMenuScene {
 		Ui.Text(root, "Title", "RIDE ON");
 		Ui.Button(root, "Play", menu.OnPlayClicked);
 
-		var coins = Ui.Text(root, "Coins").gameObject;
-		var coinText = coins.AddComponent<UIDataTableGetInt>();
-		coinText.refId = "coins";
-		coinText.OptionalFormat = "Coins: ##";
-		var award = coins.AddComponent<UIDataTableAwardInt>();
-		award.refId = "coins";
-		award.refIdAward = "award_coins";
-		award.awardTickTime = 0.05f;
-		var best = Ui.Tmp(root, "BestDistance").gameObject.AddComponent<UIDataTableGetFloat>();
-		best.refId = "best_distance";
-		best.PrefixWith = "Best distance: ";
+		GameplayMenus.Award(GameplayMenus.Int(root, "Coins", "coins", "Coins: ##").gameObject);
+		GameplayMenus.Float(root, "BestDistance", "best_distance", "Best distance: ");
 
 		var settings = Ui.Panel(root, "SettingsPanel", false);
 		Transform s = settings.transform;

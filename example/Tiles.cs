@@ -23,11 +23,8 @@ public static class Tiles {
 	public static Mesh BoxMesh;
 
 	static readonly Dictionary<char, GameObject[]> cells = new Dictionary<char, GameObject[]>();
-	static GameConfig builtFor;
 
 	public static void Build() {
-		if (builtFor == Content.Config) return;
-		builtFor = Content.Config;
 		BoxMesh = new Mesh { name = "Box", vertices = new[] {
 			new Vector3(-.5f, -.5f, -.5f), new Vector3(.5f, -.5f, -.5f), new Vector3(.5f, .5f, -.5f), new Vector3(-.5f, .5f, -.5f),
 			new Vector3(-.5f, -.5f, .5f), new Vector3(.5f, -.5f, .5f), new Vector3(.5f, .5f, .5f), new Vector3(-.5f, .5f, .5f) } };
@@ -110,8 +107,7 @@ public static class Tiles {
 		var booster = ramp.AddComponent<Pickup>();
 		booster.id = ePickupType.RampBooster;
 		booster.data = Content.RampData;
-		var foot = new GameObject("RampTrigger").AddComponent<BoxCollider>();
-		foot.transform.SetParent(ramp.transform, false);
+		var foot = Ui.Node("RampTrigger", ramp.transform).AddComponent<BoxCollider>();
 		foot.transform.localPosition = new Vector3(-0.5f, 0.5f, 0f);
 		foot.size = new Vector3(1f, 1f, 1.6f);
 		foot.isTrigger = true;
@@ -160,8 +156,7 @@ public static class Tiles {
 	}
 
 	static MeshRenderer Model(Transform parent, string name, Vector3 at) {
-		var go = new GameObject(name);
-		go.transform.SetParent(parent, false);
+		var go = Ui.Node(name, parent);
 		go.transform.localPosition = at;
 		go.AddComponent<MeshFilter>().sharedMesh = BoxMesh;
 		var mr = go.AddComponent<MeshRenderer>();

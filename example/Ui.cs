@@ -14,11 +14,6 @@ public static class Ui {
 		return go;
 	}
 
-	/// <summary>The root of a screen's UI (nothing is drawn here, so it needs no Canvas).</summary>
-	public static GameObject Canvas(string name) {
-		return Node(name);
-	}
-
 	public static GameObject Panel(Transform parent, string name, bool active = true) {
 		var go = Node(name, parent);
 		go.AddComponent<Image>();

@@ -25,8 +25,7 @@ namespace Game.Tests {
 		/// <summary>From the main menu into the gameplay scene's start panel.</summary>
 		internal static void ToGameplay() {
 			World.Do("click Play");
-			World.StepUntil(() => SceneManager.GetActiveScene().name == "Gameplay" && World.Find<MenuManager>() != null, 600, "gameplay");
-			World.Do("frames 2");
+			World.StepUntil(() => MenuManager.Instance != null && Shown("Panel_START") && GameGlobals.Instance.speed > 0f, 900, "start panel");
 		}
 
 		/// <summary>The text the player sees on the object of that name, or null when it is not shown.</summary>

@@ -16,30 +16,29 @@ namespace Game.Tests {
 	/// <summary>Jobs 11-14, 17 and 18: riders, prizes, banners, quests, sharing and the game services.</summary>
 	public class MetaTests {
 		static GameObject Obj(string name) => Engine.LiveObjects().FirstOrDefault(g => g.name == name);
-		static bool Shown(string name) => Engine.LiveObjects().Any(g => g.name == name && g.activeInHierarchy);
-		static string Text(string name) {
-			GameObject go = Obj(name);
-			Assert.True(go != null, name + " missing");
-			Text text = go.GetComponent<Text>();
-			return text != null ? text.text : go.GetComponent<TextMeshProUGUI>().text;
-		}
+		static bool Shown(string name) => CoreTests.Shown(name);
+		static string Text(string name) => CoreTests.Text(name);
 		static DataVar<int> Int(DataTable table, string id) => table.GetInt(id);
 		static bool Logged(string source, string line) => World.Logged(source).Contains("[" + source + "] " + line);
 
 		/// <summary>A returning player with that many coins, at the gameplay scene's start panel.</summary>
-		static void ToGameplay(int coins = 250) {
-			World.Launch();
-			World.StepUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600, "main menu");
-			Int(Content.GlobalsTable, "coins").Value = coins;
-			Content.GlobalsTable.GetBool("first_time_user_experience").Value = false;
-			World.Do("click Play");
-			Loaded("Panel_START");
-		}
+		static void ToGameplay(int coins = 250) => Ride.ToStartPanel(coins: coins);
 
 		/// <summary>Waits for a (re)loaded scene's object, then lets its Start run.</summary>
 		static void Loaded(string name) {
 			World.StepUntil(() => Shown(name), 300, name);
 			World.Do("frames 3");
+		}
+
+		/// <summary>Clicks the banner and waits until the coins it shows are in the wallet; returns them.</summary>
+		static int Collect(string banner) {
+			DataVar<int> coins = Content.GlobalsTable.GetInt("coins");
+			int before = coins.Value;
+			World.Do("click " + banner, "frames 2");
+			int award = Content.GlobalsTable.GetInt("coinget_anim_coins").Value;
+			Assert.Equal("+" + award + " coins", Text("CoinsWon"));
+			World.StepUntil(() => coins.Value == before + award, 600, banner + " coins in the wallet");
+			return award;
 		}
 
 		/// <summary>Rides without steering until the crash ends the run.</summary>
@@ -120,17 +119,13 @@ namespace Game.Tests {
 			RideToGameOver(true);
 			DataVar<int> coins = Int(Content.GlobalsTable, "coins"), gifts = Int(Content.StatsTable, "counter_free_gifts");
 			DataVar<int> giftCooldown = Int(Content.TimersTable, "cooldown_free_gift");
-			int before = coins.Value;
-			World.Do("click Banner_FREE_GIFT", "frames 2");
-			int award = Int(Content.GlobalsTable, "coinget_anim_coins").Value;
-			Assert.Equal("+" + award + " coins", Text("CoinsWon"));
+			int award = Collect("Banner_FREE_GIFT"), wallet = coins.Value;
 			Assert.True(award >= 50 && award <= 150 || award >= 500 && award <= 1000, "gift " + award);
-			World.StepUntil(() => coins.Value == before + award, 600, "gift coins in the wallet");
 			Assert.InRange(giftCooldown.Value, 170000, 180000);	// 3 minutes for the first gift
-			Assert.StartsWith("Next Gift In\n", Text("GiftText"));
+			Assert.StartsWith("Next Gift In / ", Text("GiftText"));
 			World.Do("click Banner_FREE_GIFT", "frames 2");		// cooling down: nothing
 			Assert.Equal(1, gifts.Value);
-			Assert.Equal(before + award, coins.Value);
+			Assert.Equal(wallet, coins.Value);
 			giftCooldown.Value = 1;		// ... the three minutes are over
 			World.Do("frames 2", "click Banner_FREE_GIFT", "frames 2");
 			Assert.Equal(2, gifts.Value);
@@ -165,7 +160,7 @@ namespace Game.Tests {
 			World.Do("click Share", "click CloseShare");
 			World.StepUntil(() => Shown("Banner_PRIZE_OFFER"), 120, "banners again");
 			Assert.False(Shown("Banner_RATE_APP"));
-			Assert.Equal("Play the prize machine!\n Award 1 rider", Text("PrizeOfferText"));
+			Assert.Equal("Play the prize machine! /  Award 1 rider", Text("PrizeOfferText"));
 			World.Do("click Banner_PRIZE_OFFER", "frames 2");
 			Assert.True(Shown("Panel_PRIZE_SELECT"));
 		}
@@ -174,28 +169,23 @@ namespace Game.Tests {
 		public void QuestActivatesCountsCompletesPaysAndTheNextFollowsItsCooldown() {
 			ToGameplay();
 			RideToGameOver(true);
-			Assert.Equal("Collect 3 helmets\n0 of 3", Text("QuestText"));
+			Assert.Equal("Collect 3 helmets / 0 of 3", Text("QuestText"));
 			Assert.True(Logged("Flurry", "event QuestCreated {Type=Quest_Helmets}"));
 
 			// helmets picked up are counted in GameStats, which the quest watches
 			DataVar<int> helmets = Int(Content.StatsTable, "counter_helmets_collected");
 			helmets.Value++;
 			World.Do("frames 2");
-			Assert.Equal("Collect 3 helmets\n1 of 3", Text("QuestText"));
+			Assert.Equal("Collect 3 helmets / 1 of 3", Text("QuestText"));
 			Assert.Equal(1, Int(Content.UITable, "UI_QuestCounter").Value);
 			Assert.True(Content.UITable.GetBool("UI_DisplayNotification").Value);
 			helmets.Value++;
 			helmets.Value++;
 			World.Do("frames 2");
 			Assert.Equal("Quest Completed!", Content.UITable.GetString("UI_QuestDescription").Value);
-			Assert.Equal("COLLECT\nQUEST PRIZE", Text("QuestText"));
+			Assert.Equal("COLLECT / QUEST PRIZE", Text("QuestText"));
 
-			DataVar<int> coins = Int(Content.GlobalsTable, "coins");
-			int before = coins.Value;
-			World.Do("click Banner_QUEST", "frames 2");
-			int award = Int(Content.GlobalsTable, "coinget_anim_coins").Value;
-			Assert.InRange(award, 100, 200);
-			World.StepUntil(() => coins.Value == before + award, 600, "quest prize in the wallet");
+			Assert.InRange(Collect("Banner_QUEST"), 100, 200);
 			Assert.False(Shown("Banner_QUEST"));
 			Assert.Equal(1, Int(Content.GlobalsTable, "quest_index").Value);
 			Assert.False(Content.StatsTable.GetBool("quest_config_active").Value);
@@ -204,9 +194,9 @@ namespace Game.Tests {
 
 			World.Do("click Share", "click CloseShare");
 			World.StepUntil(() => Shown("Banner_QUEST"), 120, "banners again");
-			Assert.StartsWith("Next quest in\n", Text("QuestText"));
+			Assert.StartsWith("Next quest in / ", Text("QuestText"));
 			cooldown.Value = 100;	// ... the two minutes are nearly over
-			World.StepUntil(() => Text("QuestText") == "Jump 5 ramps\n0 of 5", 30, "next quest");
+			World.StepUntil(() => Text("QuestText") == "Jump 5 ramps / 0 of 5", 30, "next quest");
 			Assert.Equal("Quest_Ramps", Content.StatsTable.GetString("quest_config_name").Value);
 		}
 

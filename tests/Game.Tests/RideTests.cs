@@ -21,17 +21,16 @@ namespace Game.Tests {
 		public static float Distance => GameGlobals.Instance.distance;
 		public static float Speed => GameGlobals.Instance.speed;
 		public static eGameState State => GameGlobals.Instance.state;
-		public static string Text(string name) => World.Find<Text>(name)?.text;
-		public static bool Shown(string name) => Engine.LiveObjects().Any(g => g.name == name && g.activeInHierarchy);
+		public static string Text(string name) => CoreTests.Text(name);
+		public static bool Shown(string name) => CoreTests.Shown(name);
 
 		/// <summary>Launch, main menu Play, the gameplay scene's start panel with the rider set up. A rider
 		/// who has finished the tutorial before unless firstTime.</summary>
-		public static void ToStartPanel(bool firstTime = false) {
-			World.Launch();
-			World.StepUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600, "main menu");
+		public static void ToStartPanel(bool firstTime = false, int coins = 250) {
+			CoreTests.ToMenu();
+			Globals.GetInt("coins").Value = coins;
 			if (!firstTime) Globals.GetBool("first_time_user_experience", true).Value = false;
-			World.Do("click Play");
-			World.StepUntil(() => MenuManager.Instance != null && Shown("Panel_START") && Speed > 0f, 900, "start panel");
+			CoreTests.ToGameplay();
 		}
 
 		/// <summary>The start panel's ride button; without obstacles the track deals no rows (the
