@@ -280,15 +280,6 @@ public static class GameplayMenus {
 		Int(p, "RidersCollected", "counter_avatars_collected", "Riders: ##");
 		Int(p, "RidersTotal", "target_avatars_collected", "of ##");
 
-		var browse = p.gameObject.AddComponent<UIDataTableAdjustInt>();
-		browse.refTable = Content.UITable;
-		browse.refId = "UI_AvatarSelection";
-		browse.bUseContraints = browse.bWrap = true;
-		browse.minimum = 0;
-		browse.maximum = count - 1;
-		Ui.Button(p, "PrevRider", () => browse.OnClickAdjust(-1), "<");
-		Ui.Button(p, "NextRider", () => browse.OnClickAdjust(1), ">");
-
 		select.selectButton = Ui.Button(p, "SelectRider", select.BUTTON_Select, "Ride this one").gameObject;
 		Button buy = Ui.Button(p, "BuyRider", null, "Buy");
 		var source = buy.gameObject.AddComponent<UIButtonDataTableSetString>();

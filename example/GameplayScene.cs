@@ -133,7 +133,6 @@ public static class GameplayScene {
 		playerCamera.mainGameCamera = cam;
 		playerCamera.views = new[] { Content.Camera };
 		body.AddComponent<ObjectShouldPause>();
-		body.AddComponent<PlayerPassengers>();
 
 		// off the bike, the rider flies as a ragdoll, or as a plain capsule when it has none
 		var dynamic = Child(body, "Dynamic", Vector3.zero);

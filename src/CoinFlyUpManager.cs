@@ -15,29 +15,25 @@ public class CoinFlyUpManager : MonoBehaviour
 
 	public void PlayAnimation ()
 	{
-		if (coins == null) {
-			return;
-		}
-		if (startPositions == null) {
+		if (startPositions == null)
+		{
 			startPositions = new Vector3[coins.Length];
-			for (int i = 0; i < coins.Length; i++) {
-				if (coins [i] != null) {
-					startPositions [i] = coins [i].transform.localPosition;
-				}
+			for (int i = 0; i < coins.Length; i++)
+			{
+				startPositions [i] = coins [i].transform.localPosition;
 			}
 		}
 		gameObject.SetActive (true);
 		StopAllCoroutines ();
-		for (int i = 0; i < coins.Length; i++) {
+		for (int i = 0; i < coins.Length; i++)
+		{
 			GameObject coin = coins [i];
-			if (coin == null) {
-				continue;
-			}
 			LeanTween.cancel (coin);
 			coin.transform.localPosition = startPositions [i];
 			coin.transform.localScale = Vector3.one;
 			coin.SetActive (true);
-			LeanTween.scale (coin, Vector3.zero, flyTime).setDelay (i * stagger).setEase (LeanTweenType.easeInOutQuad).setOnComplete (() => {
+			LeanTween.scale (coin, Vector3.zero, flyTime).setDelay (i * stagger).setEase (LeanTweenType.easeInOutQuad).setOnComplete (() =>
+			{
 				coin.SetActive (false);
 			});
 		}
@@ -47,12 +43,12 @@ public class CoinFlyUpManager : MonoBehaviour
 	IEnumerator FlyUp ()
 	{
 		float total = flyTime + stagger * coins.Length;
-		for (float t = 0f; t < total; t += Time.deltaTime) {
-			for (int i = 0; i < coins.Length; i++) {
-				if (coins [i] != null) {
-					float p = Mathf.Clamp01 ((t - i * stagger) / flyTime);
-					coins [i].transform.localPosition = startPositions [i] + Vector3.up * (flyHeight * p);
-				}
+		for (float t = 0f; t < total; t += Time.deltaTime)
+		{
+			for (int i = 0; i < coins.Length; i++)
+			{
+				float p = Mathf.Clamp01 ((t - i * stagger) / flyTime);
+				coins [i].transform.localPosition = startPositions [i] + Vector3.up * (flyHeight * p);
 			}
 			yield return null;
 		}

@@ -13,21 +13,18 @@ public class SparkleManager : MonoBehaviour
 
 	public void PlayRandomSparklesInArea ()
 	{
-		if (sparkles == null) {
-			return;
-		}
-		foreach (GameObject sparkle in sparkles) {
-			if (sparkle == null) {
-				continue;
-			}
+		foreach (GameObject sparkle in sparkles)
+		{
 			GameObject s = sparkle;
 			LeanTween.cancel (s);
 			s.transform.localPosition = new Vector3 (Random.Range (-areaSize.x, areaSize.x) * 0.5f,
 			                                         Random.Range (-areaSize.y, areaSize.y) * 0.5f, 0f);
 			s.transform.localScale = Vector3.zero;
 			s.SetActive (true);
-			LeanTween.scale (s, Vector3.one, popTime).setDelay (Random.Range (0f, maxDelay)).setEase (LeanTweenType.easeOutQuad).setOnComplete (() => {
-				LeanTween.scale (s, Vector3.zero, popTime).setEase (LeanTweenType.easeInOutQuad).setOnComplete (() => {
+			LeanTween.scale (s, Vector3.one, popTime).setDelay (Random.Range (0f, maxDelay)).setEase (LeanTweenType.easeOutQuad).setOnComplete (() =>
+			{
+				LeanTween.scale (s, Vector3.zero, popTime).setEase (LeanTweenType.easeInOutQuad).setOnComplete (() =>
+				{
 					s.SetActive (false);
 				});
 			});

@@ -1,19 +1,22 @@
 using System;
 using UnityEngine;
 
-namespace Oblebex {
+namespace Oblebex
+{
 	/// <summary>
 	/// The support button: opens a mail to support that starts with the app and device facts.
 	/// Games override GenerateBody to add their own state.
 	/// </summary>
-	public class MULCustomerSupportHelper : MonoBehaviour {
+	public class MULCustomerSupportHelper : MonoBehaviour
+	{
 		public string supportEmail = "support@example.com";
 		public string subject = "Support Request";
 
 		/// <summary>
 		/// App version, platform, OS, device and date, one a line.
 		/// </summary>
-		public virtual string GenerateBody() {
+		public virtual string GenerateBody()
+		{
 			return "App Version: " + Application.version +
 				"\nPlatform: " + Application.platform +
 				"\nOS: " + SystemInfo.operatingSystem +
@@ -24,7 +27,8 @@ namespace Oblebex {
 		/// <summary>
 		/// Handler of the support button.
 		/// </summary>
-		public void OnSupportButtonClicked() {
+		public void OnSupportButtonClicked()
+		{
 			Application.OpenURL("mailto:" + supportEmail +
 				"?subject=" + Uri.EscapeDataString(subject) +
 				"&body=" + Uri.EscapeDataString(GenerateBody()));

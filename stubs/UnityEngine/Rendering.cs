@@ -42,18 +42,17 @@ namespace UnityEngine {
 	}
 
 	public class Shader : Object {
-		static readonly Dictionary<string, float> s_Floats = new Dictionary<string, float>();
 		static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
 
-		public static void SetGlobalFloat(string name, float value) => s_Floats[name] = value;
-		public static float GetGlobalFloat(string name) => s_Floats.TryGetValue(name, out float v) ? v : 0f;
+		/// <summary>Nothing is drawn, so no shader reads it.</summary>
+		public static void SetGlobalFloat(string name, float value) { }
 		/// <summary>The shader of that name (one object per name).</summary>
 		public static Shader Find(string name) {
 			if (!s_Shaders.TryGetValue(name, out Shader s)) s_Shaders[name] = s = new Shader { name = name };
 			return s;
 		}
 
-		internal static void Clear() { s_Floats.Clear(); s_Shaders.Clear(); RenderSettings.ambientIntensity = 1f; RenderTexture.active = null; }
+		internal static void Clear() { s_Shaders.Clear(); RenderSettings.ambientIntensity = 1f; RenderTexture.active = null; }
 	}
 
 	public class Material : Object {

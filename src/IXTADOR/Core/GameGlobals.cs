@@ -626,7 +626,7 @@ namespace IXTADOR.Core
             }
         }
 
-        void OnDestroy() { pausedObjs = null;  }
+        void OnDestoy() { pausedObjs = null;  }
 
         // some game globals
         // pausasable items

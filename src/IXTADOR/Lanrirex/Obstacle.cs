@@ -1,12 +1,14 @@
 using Oblebex;
 using UnityEngine;
 
-namespace IXTADOR.Lanrirex {
+namespace IXTADOR.Lanrirex
+{
 	/// <summary>
 	/// Something the rider crashes into. One with a Rigidbody (a cone) is knocked away instead: it
 	/// flies for the ImpactEvent time, then comes to rest and rides on with its piece.
 	/// </summary>
-	public class Obstacle : Trigger {
+	public class Obstacle : Trigger
+	{
 		public eCollisionFlags collisionFlags;
 
 		Rigidbody m_Body;
@@ -15,11 +17,13 @@ namespace IXTADOR.Lanrirex {
 		Vector3 m_RestPosition;
 		Quaternion m_RestRotation;
 
-		void Awake() {
+		void Awake()
+		{
 			RecordRest();
 		}
 
-		void RecordRest() {
+		void RecordRest()
+		{
 			if (m_Recorded)
 				return;
 			m_Recorded = true;
@@ -33,20 +37,24 @@ namespace IXTADOR.Lanrirex {
 		/// <summary>
 		/// Shows the impact effect here and returns it (null without one).
 		/// </summary>
-		public GameObject ImpactVfx() {
+		public GameObject ImpactVfx()
+		{
 			return SpawnVfx();
 		}
 
 		/// <summary>
 		/// The knock lasts the given seconds; then the body stops and is kinematic again.
 		/// </summary>
-		public void ImpactEvent(float seconds) {
+		public void ImpactEvent(float seconds)
+		{
 			StopAllCoroutines();
 			StartCoroutine(GeneralUtil.ExecuteActionAfterTime(seconds, () => Still(true)));
 		}
 
-		void Still(bool kinematic) {
-			if (m_Body != null) {
+		void Still(bool kinematic)
+		{
+			if (m_Body != null)
+			{
 				m_Body.velocity = Vector3.zero;
 				m_Body.angularVelocity = Vector3.zero;
 				m_Body.isKinematic = kinematic;
@@ -57,11 +65,13 @@ namespace IXTADOR.Lanrirex {
 		/// A knocked part goes back to where it sat in its piece (the piece's own root is placed by
 		/// GameTrack).
 		/// </summary>
-		public override void ResetTrigger() {
+		public override void ResetTrigger()
+		{
 			base.ResetTrigger();
 			RecordRest();
 			StopAllCoroutines();
-			if (GetComponent<SceneObstacle>() == null) {
+			if (GetComponent<SceneObstacle>() == null)
+			{
 				transform.localPosition = m_RestPosition;
 				transform.localRotation = m_RestRotation;
 			}

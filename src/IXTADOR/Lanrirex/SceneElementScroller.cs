@@ -1,15 +1,18 @@
 using UnityEngine;
 using IXTADOR.Core;
 
-namespace IXTADOR.Lanrirex {
+namespace IXTADOR.Lanrirex
+{
 	/// <summary>
 	/// Scrolls a pooled effect (the skid marks) along -x with the track like VFXScroller, and hands
 	/// it back to the pool once past the track's removeLocation.
 	/// </summary>
-	public class SceneElementScroller : MonoBehaviour {
+	public class SceneElementScroller : MonoBehaviour
+	{
 		public GameTrack gameTrack;
 
-		void FixedUpdate() {
+		void FixedUpdate()
+		{
 			if (gameTrack == null)
 				return;
 
@@ -17,7 +20,8 @@ namespace IXTADOR.Lanrirex {
 			pos.x -= gameTrack.timeAdjustedDelta * GameGlobals.Instance.activeGameConfig.speedFactorStaticPlacements;
 			transform.position = pos;
 
-			if (pos.x < gameTrack.removeLocation) {
+			if (pos.x < gameTrack.removeLocation)
+			{
 				gameTrack = null;
 				PoolManager.Instance.Release(gameObject, null);
 			}

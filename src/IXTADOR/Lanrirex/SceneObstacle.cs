@@ -2,12 +2,14 @@ using UnityEngine;
 using IXTADOR.Core;
 using IXTADOR.Lanrirex.LevelData;
 
-namespace IXTADOR.Lanrirex {
+namespace IXTADOR.Lanrirex
+{
 	/// <summary>
 	/// A piece on the track. Each physics step it moves along -x with the track, and once past the
 	/// track's removeLocation it removes itself, going back to the pool to be reused.
 	/// </summary>
-	public class SceneObstacle : MonoBehaviour {
+	public class SceneObstacle : MonoBehaviour
+	{
 		public GameTrack gameTrack;
 		public TrackSegment trackSegment;
 		/// <summary>
@@ -28,11 +30,13 @@ namespace IXTADOR.Lanrirex {
 		Transform[] m_Parts;
 		bool[] m_PartsActive;
 
-		void Awake() {
+		void Awake()
+		{
 			RecordParts();
 		}
 
-		void RecordParts() {
+		void RecordParts()
+		{
 			if (m_Parts != null)
 				return;
 			m_Parts = GetComponentsInChildren<Transform>(true);
@@ -45,9 +49,11 @@ namespace IXTADOR.Lanrirex {
 		/// Makes a reused piece fresh: active, with its parts as they were made and its triggers
 		/// not consumed.
 		/// </summary>
-		public void Reuse() {
+		public void Reuse()
+		{
 			RecordParts();
-			for (int i = 0; i < m_Parts.Length; i++) {
+			for (int i = 0; i < m_Parts.Length; i++)
+			{
 				if (m_Parts[i] != null)
 					m_Parts[i].gameObject.SetActive(m_PartsActive[i]);
 			}
@@ -61,11 +67,13 @@ namespace IXTADOR.Lanrirex {
 		/// Deactivates the piece and hands it back to the pool, or destroys it when it has no
 		/// prefab to be pooled under.
 		/// </summary>
-		public void Remove() {
+		public void Remove()
+		{
 			PoolManager.Instance.Release(gameObject, prefab);
 		}
 
-		void FixedUpdate() {
+		void FixedUpdate()
+		{
 			if (gameTrack == null)
 				return;
 

@@ -1,11 +1,13 @@
 using UnityEngine;
 
-namespace IXTADOR.Lanrirex {
+namespace IXTADOR.Lanrirex
+{
 	/// <summary>
 	/// Base of what the rider can touch on a track piece. A consumed trigger is ignored until its
 	/// piece is reused.
 	/// </summary>
-	public class Trigger : MonoBehaviour {
+	public class Trigger : MonoBehaviour
+	{
 		public bool bConsumed;
 		/// <summary>
 		/// The effect shown when the rider takes or hits this (from CFX_SpawnSystem).
@@ -15,7 +17,8 @@ namespace IXTADOR.Lanrirex {
 		/// <summary>
 		/// Called by SceneObstacle.Reuse.
 		/// </summary>
-		public virtual void ResetTrigger() {
+		public virtual void ResetTrigger()
+		{
 			bConsumed = false;
 		}
 
@@ -23,7 +26,8 @@ namespace IXTADOR.Lanrirex {
 		/// Removes the piece this trigger sits on through its SceneObstacle. A trigger on a part of
 		/// a larger piece only hides that part until the piece is reused.
 		/// </summary>
-		public void Remove() {
+		public void Remove()
+		{
 			SceneObstacle sceneObstacle = GetComponent<SceneObstacle>();
 			if (sceneObstacle != null)
 				sceneObstacle.Remove();
@@ -34,7 +38,8 @@ namespace IXTADOR.Lanrirex {
 		/// <summary>
 		/// Shows vfxPrefab here; an effect with a VFXScroller scrolls with this piece's track.
 		/// </summary>
-		protected GameObject SpawnVfx() {
+		protected GameObject SpawnVfx()
+		{
 			if (vfxPrefab == null)
 				return null;
 

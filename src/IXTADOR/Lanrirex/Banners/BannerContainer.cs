@@ -5,14 +5,17 @@ using UnityEngine.UI;
 using IXTADOR.Core;
 using IXTADOR.Lanrirex.GameItems;
 
-namespace IXTADOR.Lanrirex.Banners {
+namespace IXTADOR.Lanrirex.Banners
+{
 	/// <summary>
 	/// The banner list of the game-over screen. Each time it is shown it makes a banner from each
 	/// entry; a banner that removes itself while being configured is not presented.
 	/// </summary>
-	public class BannerContainer : MonoBehaviour {
+	public class BannerContainer : MonoBehaviour
+	{
 		[Serializable]
-		public class BannerEntry {
+		public class BannerEntry
+		{
 			public GameItemUI prefab;
 			public GameItemConfig config;
 		}
@@ -21,24 +24,26 @@ namespace IXTADOR.Lanrirex.Banners {
 
 		List<GameItemUI> shown = new List<GameItemUI>();
 
-		void OnEnable() {
+		void OnEnable()
+		{
 			ClearBanners();
-			if (banners == null) {
+			if (banners == null)
+			{
 				return;
 			}
-			foreach (BannerEntry entry in banners) {
+			foreach (BannerEntry entry in banners)
+			{
 				MakeBanner(entry);
 			}
 		}
 
-		void OnDisable() {
+		void OnDisable()
+		{
 			ClearBanners();
 		}
 
-		void MakeBanner(BannerEntry entry) {
-			if (entry == null || entry.prefab == null || entry.config == null) {
-				return;
-			}
+		void MakeBanner(BannerEntry entry)
+		{
 			GameObject go = (GameObject)Instantiate(entry.prefab.gameObject, transform);
 			go.name = "Banner_" + entry.config.id;
 			GameItemUI banner = go.GetComponent<GameItemUI>();
@@ -47,27 +52,33 @@ namespace IXTADOR.Lanrirex.Banners {
 
 			GameItemConfig config = entry.config;
 			AvatarConfig avatar = config.objRef as AvatarConfig;
-			if (avatar != null) {
+			if (avatar != null)
+			{
 				// A character banner works on this session's copy of its avatar.
 				config = Instantiate(config);
 				config.objRef = Array.Find(GameGlobals.Instance.avatars, a => a.id == avatar.id);
 			}
 			banner.ConfigureDisplayElements(config);
-			if (!shown.Contains(banner)) {
+			if (!shown.Contains(banner))
+			{
 				return;		// it removed itself
 			}
 			banner.OnBannerWillDisplay();
 
 			Button button = go.GetComponent<Button>();
-			if (button == null) {
+			if (button == null)
+			{
 				button = go.AddComponent<Button>();
 			}
 			button.onClick.AddListener(banner.OnBannerClicked);
 		}
 
-		void ClearBanners() {
-			foreach (GameItemUI banner in shown) {
-				if (banner != null) {
+		void ClearBanners()
+		{
+			foreach (GameItemUI banner in shown)
+			{
+				if (banner != null)
+				{
 					Destroy(banner.gameObject);
 				}
 			}
@@ -77,21 +88,27 @@ namespace IXTADOR.Lanrirex.Banners {
 		/// <summary>
 		/// Forgets a banner; the banner destroys itself.
 		/// </summary>
-		public void RemoveBanner(GameObject go) {
+		public void RemoveBanner(GameObject go)
+		{
 			shown.RemoveAll(b => b == null || b.gameObject == go);
 		}
 
-		public void RemoveQuestBanner() {
+		public void RemoveQuestBanner()
+		{
 			RemoveBannersOfKind<BannerItemUIQuest>();
 		}
 
-		public void RemoveVideoPromoBanner() {
+		public void RemoveVideoPromoBanner()
+		{
 			RemoveBannersOfKind<BannerItemUIVideo>();
 		}
 
-		void RemoveBannersOfKind<T>() where T : GameItemUI {
-			foreach (GameItemUI banner in shown.ToArray()) {
-				if (banner is T) {
+		void RemoveBannersOfKind<T>() where T : GameItemUI
+		{
+			foreach (GameItemUI banner in shown.ToArray())
+			{
+				if (banner is T)
+				{
 					shown.Remove(banner);
 					Destroy(banner.gameObject);
 				}
@@ -101,17 +118,23 @@ namespace IXTADOR.Lanrirex.Banners {
 		/// <summary>
 		/// Adds the prize offer banner (the entry whose prefab is a BannerItemPrize) unless one is shown.
 		/// </summary>
-		public void AddPrizeOfferBanner() {
-			foreach (GameItemUI banner in shown) {
-				if (banner is BannerItemPrize) {
+		public void AddPrizeOfferBanner()
+		{
+			foreach (GameItemUI banner in shown)
+			{
+				if (banner is BannerItemPrize)
+				{
 					return;
 				}
 			}
-			if (banners == null) {
+			if (banners == null)
+			{
 				return;
 			}
-			foreach (BannerEntry entry in banners) {
-				if (entry != null && entry.prefab is BannerItemPrize) {
+			foreach (BannerEntry entry in banners)
+			{
+				if (entry != null && entry.prefab is BannerItemPrize)
+				{
 					MakeBanner(entry);
 					return;
 				}
@@ -121,7 +144,8 @@ namespace IXTADOR.Lanrirex.Banners {
 		/// <summary>
 		/// Closes the panel that holds the banners.
 		/// </summary>
-		public void ClosePanel() {
+		public void ClosePanel()
+		{
 			gameObject.SetActive(false);
 		}
 	}

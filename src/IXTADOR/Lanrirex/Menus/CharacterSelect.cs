@@ -220,7 +220,6 @@ namespace IXTADOR.Lanrirex.Menus
 			}
 
 			RemoveOnTouchHandlers();
-			characterSelection.OnChanged -= Handler_OnCharacterSelectionChanged;
 		}
 
 		void RedisplayAvatars()
@@ -480,7 +479,6 @@ namespace IXTADOR.Lanrirex.Menus
 		//-----------------------
 		public void Handler_OnCharacterSelectionChanged(DataVar<int> dataVar)
 		{
-			SelectionSetUI();
 		}
 
 		//-----------------------

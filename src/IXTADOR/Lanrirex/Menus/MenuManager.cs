@@ -91,9 +91,6 @@ namespace IXTADOR.Lanrirex.Menus {
 		/// Shows the panel and hides every other panel and overlay.
 		/// </summary>
 		public void GoToPanel(string id) {
-			if (GetPanelById(id) == null) {
-				Debug.LogWarning("MenuManager: no panel " + id);
-			}
 			overlays.Clear();
 			foreach (Transform child in transform) {
 				if (IsOverEverything(child.gameObject)) {
@@ -276,11 +273,6 @@ namespace IXTADOR.Lanrirex.Menus {
 		/// </summary>
 		public void AwardUserCoinsWithAnimation(Action onDone, int coins) {
 			GameGlobals.Instance.GameGlobalTable.GetInt("coinget_anim_coins", true).Value = coins;
-			if (coinGet == null) {
-				Debug.LogWarning("MenuManager: no coin animation");
-				if (onDone != null) { onDone(); }
-				return;
-			}
 			// Restarts the animation if one is still playing.
 			coinGet.gameObject.SetActive(false);
 			coinGet.CompletionCallback = onDone;
