@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The start-up scenes: Boot holds the _Loading object, Loading its screen, and the two scenes
-/// that its SceneLoader adds (Services always, CrashReporting while enabled).
+/// that its SceneLoader adds (Services, with the quest manager, always; CrashReporting while enabled).
 /// </summary>
 public static class BootScenes {
 	/// <summary>A prefab instance placed in the scene, under the prefab's own name.</summary>
@@ -25,6 +25,7 @@ public static class BootScenes {
 	public static void Services() {
 		Ui.Node("Analytics").AddComponent<EBFlurryInit>();
 		Place("_ExternalGameServices");
+		Place("_QuestManager");
 	}
 
 	public static void CrashReporting() {

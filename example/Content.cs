@@ -295,9 +295,10 @@ public static class Content {
 		TestDriveBanner.cost = Avatars[3].cost;
 		PurchasePromoBanner = Banner("PURCHASE_PROMO", "Buy this rider", Table("Banner_PurchasePromo",
 			("purchase_promo", true, Run), ("award_coins", 500, Run)));
-		PurchasePromoBanner.objRef = Avatars[5];
-		PurchasePromoBanner.cost = Avatars[5].cost;
-		PurchasePromoBanner.googleSku = Avatars[5].googleSku;
+		// the purchase promo, with its bonus, offers the rider of the test drive
+		PurchasePromoBanner.objRef = Avatars[3];
+		PurchasePromoBanner.cost = Avatars[3].cost;
+		PurchasePromoBanner.googleSku = Avatars[3].googleSku;
 	}
 
 	static void BuildResources() {

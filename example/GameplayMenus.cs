@@ -288,7 +288,8 @@ public static class GameplayMenus {
 		buy.onClick.AddListener(select.BUTTON_Buy);
 		select.buyButton = buy.gameObject;
 		Ui.Button(p, "RestorePurchases", select.BUTTON_Restore, "Restore purchases");
-		select.backButton = GoTo(p, "CharacterBack", "Panel_START", "Back").gameObject;
+		// like the select button, Back rebuilds the selected rider, which names it again
+		select.backButton = Ui.Button(p, "CharacterBack", menus.OnRetryClicked, "Back").gameObject;
 	}
 
 	static void Prizes() {

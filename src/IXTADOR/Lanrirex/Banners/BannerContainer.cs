@@ -3,13 +3,16 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using IXTADOR.Core;
+using IXTADOR.Core.Data;
+using IXTADOR.Core.Game;
 using IXTADOR.Lanrirex.GameItems;
 
 namespace IXTADOR.Lanrirex.Banners
 {
 	/// <summary>
 	/// The banner list of the game-over screen. Each time it is shown it makes a banner from each
-	/// entry; a banner that removes itself while being configured is not presented.
+	/// entry but the video and test-drive banners while their cooldowns run; a banner that removes
+	/// itself while being configured is not presented.
 	/// </summary>
 	public class BannerContainer : MonoBehaviour
 	{
@@ -44,6 +47,10 @@ namespace IXTADOR.Lanrirex.Banners
 
 		void MakeBanner(BannerEntry entry)
 		{
+			if (IsCoolingDown(entry))
+			{
+				return;
+			}
 			GameObject go = (GameObject)Instantiate(entry.prefab.gameObject, transform);
 			go.name = "Banner_" + entry.config.id;
 			GameItemUI banner = go.GetComponent<GameItemUI>();
@@ -58,6 +65,12 @@ namespace IXTADOR.Lanrirex.Banners
 				config = Instantiate(config);
 				config.objRef = Array.Find(GameGlobals.Instance.avatars, a => a.id == avatar.id);
 			}
+			if (banner is BannerItemUIQuest)
+			{
+				// The quest banner works on the table of the current quest.
+				config = Instantiate(config);
+				config.customParams = QuestManager.Instance.availableQuests[QuestManager.Instance.questIndex];
+			}
 			banner.ConfigureDisplayElements(config);
 			if (!shown.Contains(banner))
 			{
@@ -71,6 +84,17 @@ namespace IXTADOR.Lanrirex.Banners
 				button = go.AddComponent<Button>();
 			}
 			button.onClick.AddListener(banner.OnBannerClicked);
+		}
+
+		static bool IsCoolingDown(BannerEntry entry)
+		{
+			DataTable timers = DataManager.Instance.GetTableByName("GameTimers");
+			if (entry.prefab is BannerItemUIVideo)
+			{
+				return timers.GetInt("cooldown_video_promo", true).Value > 0;
+			}
+			bool testDrive = entry.prefab is BannerItemUIAvatar && entry.config.customParams.GetBool("purchase_promo", false) == null;
+			return testDrive && timers.GetInt("cooldown_next_test_drive", true).Value > 0;
 		}
 
 		void ClearBanners()

@@ -57,6 +57,8 @@ namespace IXTADOR.Lanrirex.Menus {
 			_instance = this;
 			// A new gameplay scene starts unpaused, even when the last one was left from the pause panel.
 			GameGlobals.isPaused = false;
+			// The rider is built with the scene, so a test drive is kept or ended here.
+			KeepTestDrive();
 		}
 
 		void Start() {
@@ -147,8 +149,45 @@ namespace IXTADOR.Lanrirex.Menus {
 		/// The ride button of the start panel: starts the run and shows the HUD.
 		/// </summary>
 		public void OnPlayClicked() {
+			AvatarConfig trial = TestDriveAvatar();
+			if (trial != null && trial.locked && trial == GameGlobals.Instance.avatars[Settings.GetInt("AvatarSelection", true).Value]) {
+				Stats.GetInt("counter_test_drives", true).Value--;
+			}
 			GameGlobals.Instance.StartNewGame();
 			GoToPanel(hudPanel);
+		}
+
+		static DataTable Settings { get { return DataManager.Instance.GetTableByName("GameSettings"); } }
+		static DataTable Stats { get { return DataManager.Instance.GetTableByName("GameStats"); } }
+
+		/// <summary>
+		/// The session's copy of the rider on a test drive, or null when none is on one.
+		/// </summary>
+		static AvatarConfig TestDriveAvatar() {
+			int index = Settings.GetInt("TestDriveAvatar", true).Value;
+			return index < 0 ? null : GameGlobals.Instance.avatars[index];
+		}
+
+		/// <summary>
+		/// A locked rider on a test drive may be played while drives are left (each ride on it uses
+		/// one). The trial is over once it is unlocked or has no drives left; a locked one that is
+		/// selected gives way to the rider from before the test drive.
+		/// </summary>
+		static void KeepTestDrive() {
+			AvatarConfig trial = TestDriveAvatar();
+			if (trial == null) {
+				return;
+			}
+			trial.bTimeLimitedFreePlay = trial.locked && Stats.GetInt("counter_test_drives", true).Value > 0;
+			if (trial.bTimeLimitedFreePlay) {
+				return;
+			}
+			DataVar<int> selection = Settings.GetInt("AvatarSelection", true);
+			if (trial.locked && trial == GameGlobals.Instance.avatars[selection.Value]) {
+				selection.Value = Settings.GetInt("SavedAvatarSelection", true).Value;
+			}
+			Settings.GetInt("TestDriveAvatar", true).Value = -1;
+			Stats.GetString("id_test_drive", true).Value = string.Empty;
 		}
 
 		public void OnGameOver() {
