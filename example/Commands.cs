@@ -17,7 +17,7 @@ public static class Commands {
 	public static TextWriter Out;
 	static TextWriter Writer => Out ?? System.Console.Out;
 
-	const string Help = "commands: frames N | key NAME | tap X Y | swipe up|down|left|right | click NAME | slide NAME VALUE | screen | pause | resume | quit";
+	const string Help = "commands: frames N | key NAME | tap X Y | swipe up|down|left|right | click NAME | slide NAME VALUE | screen | type TEXT | pause | resume | quit";
 
 	public static void Run(TextReader input) {
 		string line;
@@ -71,6 +71,10 @@ public static class Commands {
 		case "screen" when w.Length == 1:
 			foreach (string l in Screen()) Writer.WriteLine(l);
 			break;
+		case "type" when w.Length > 1:
+			Engine.Type(line.Substring(4).Trim());
+			Engine.Step();
+			break;
 		case "pause" when w.Length == 1:
 			Engine.Pause(true);
 			break;
@@ -121,7 +125,7 @@ public static class Commands {
 		return null;
 	}
 
-	/// <summary>What the player sees: scenes, active panels, texts and buttons.</summary>
+	/// <summary>What the player sees: scenes, active panels, texts, buttons and the immediate-mode controls.</summary>
 	public static List<string> Screen() {
 		var lines = new List<string>();
 		var scenes = new List<string>();
@@ -147,6 +151,8 @@ public static class Commands {
 			if (button != null && button.enabled) buttons.Add(button.interactable ? go.name : go.name + " (off)");
 		}
 		lines.Add("buttons: " + string.Join(", ", buttons));
+		lines.Add("gui:");
+		foreach (string control in Engine.GuiControls) lines.Add("  " + Flat(control));
 		return lines;
 	}
 

@@ -7,7 +7,7 @@ using IXTADOR.Lanrirex.Tools;
 using IXTADOR.Lanrirex.UI;
 
 /// <summary>
-/// The main menu: play, coins and best distance, the settings panel and the debug tables.
+/// The main menu: play, coins and best distance, the settings panel and, in the development start, the debug tables.
 /// </summary>
 public static class MainMenuScene {
 	/// <summary>A GameSettings bool shown as onText or offText; a click flips it (or runs click).</summary>
@@ -74,6 +74,7 @@ public static class MainMenuScene {
 		support.UIDisplayDataTable = Content.UITable;
 		Ui.Button(s, "Support", support.OnSupportButtonClicked);
 
+		if (!Program.DebugStart) return;
 		var debug = Ui.Node("DebugOptions", root);
 		debug.AddComponent<DebugOptions>();
 		debug.SetActive(false);

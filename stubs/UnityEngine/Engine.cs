@@ -45,6 +45,10 @@ namespace UnityEngine {
 		}
 		public static void SetKey(KeyCode key, bool down) => Input.SetKey(key, down);
 		public static void SetPointer(Vector2 position, bool down) => Input.SetPointer(position, down);
+		/// <summary>Types text into the immediate-mode text field that has the keyboard: its text in the next OnGUI pass.</summary>
+		public static void Type(string text) => UnityEngine.GUI.s_Typed = text;
+		/// <summary>The immediate-mode controls drawn in the last OnGUI pass, in drawing order ("button at X Y: text").</summary>
+		public static IReadOnlyList<string> GuiControls => UnityEngine.GUI.s_Drawn;
 		public static bool HasQuit { get; private set; }
 		public static List<string> LogLines { get; } = new List<string>();
 
@@ -134,7 +138,9 @@ namespace UnityEngine {
 			ResumeCoroutines(false);
 			FrameTicked?.Invoke();
 			Broadcast(m => m.LateUpdate, true);
+			UnityEngine.GUI.BeginPass();
 			Broadcast(m => m.OnGUI, false);
+			UnityEngine.GUI.s_Typed = null;
 			FlushDestroys();
 			Input.EndFrame();
 			inFrame = false;

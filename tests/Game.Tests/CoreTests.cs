@@ -15,9 +15,9 @@ using IsoEdFileFormat;
 namespace Game.Tests {
 	/// <summary>The jobs of the game's core: saved progress, audio, widgets, services, debug tools, file format.</summary>
 	public class CoreTests {
-		/// <summary>Launches and waits for the main menu.</summary>
-		internal static void ToMenu() {
-			World.Launch();
+		/// <summary>Launches (debug: the development start) and waits for the main menu.</summary>
+		internal static void ToMenu(bool debug = false) {
+			World.Launch(debug: debug);
 			World.StepUntil(() => World.Find<MainMenu>() != null, 600, "main menu");
 			World.Do("frames 2");
 		}
@@ -188,8 +188,8 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void DebugEditorChangesAChosenTableThroughItsButtons() {
-			ToMenu();
+		public void DebugEditorChangesAChosenTableThroughItsButtonsAndFields() {
+			ToMenu(true);
 			World.Do("click Debug", "frames 2");
 			// 1280 px wide: table buttons 160 x 48 from (192, 96) every 164 px, bools 256 x 48 from (16, 204)
 			// every 260 px (IMGUI y runs down, taps up)
@@ -198,6 +198,11 @@ namespace Game.Tests {
 			Assert.False(Content.GlobalsTable.GetBool("critter_collection").Value);
 			World.Do("tap 272 600", "tap 144 492");
 			Assert.False(Content.GlobalsTable.GetBool("first_time_user_experience").Value);
+			// the INTS page: the coins field (its middle at 156, 464) takes the keyboard; what does not parse is ignored
+			World.Do("tap 436 548");
+			Assert.Contains("  field at 156 464: 250", Commands.Screen());
+			World.Do("tap 156 464", "type 5000", "type abc", "click Debug", "frames 1");
+			Assert.Equal("Coins: 5000", Text("Coins"));
 		}
 
 		[Fact]

@@ -9,6 +9,7 @@ namespace Game.Tests {
 			Assert.Equal("Boot", SceneManager.GetActiveScene().name);
 			World.StepUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600, "main menu");
 			Assert.NotNull(World.Find<IXTADOR.Lanrirex.Menus.MainMenu>());
+			Assert.Contains("buttons: Play, Settings", Commands.Screen());	// the data-table editor only in the development start
 		}
 	}
 }

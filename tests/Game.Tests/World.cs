@@ -18,11 +18,11 @@ namespace Game.Tests {
 		static List<(FieldInfo field, object value)> statics;
 		public static string DataFolder;
 
-		/// <summary>Clears everything and launches the game as the start does (Boot scene loaded).</summary>
-		public static void Launch(int seed = 1, string dataFolder = null) {
+		/// <summary>Clears everything and launches the game as the start does (Boot scene loaded); debug: the development start.</summary>
+		public static void Launch(int seed = 1, string dataFolder = null, bool debug = false) {
 			Clear();
 			DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-			Program.Start(DataFolder, seed);
+			Program.Start(DataFolder, seed, debug);
 		}
 
 		/// <summary>Launches again on the same data folder, as a later run of the app would.</summary>
