@@ -6,7 +6,7 @@ using IXTADOR.Core.Data;
 using IXTADOR.Lanrirex;
 
 namespace Game.Tests {
-	/// <summary>The rules under the cloud save and the avatar locks.</summary>
+	/// <summary>The rules under the cloud save, the avatar locks and the test drive.</summary>
 	public class MetaRuleTests {
 		[Fact]
 		public void CloudDataMergeKeepsAllProgressButNotTheOtherCoins() {
@@ -66,6 +66,48 @@ namespace Game.Tests {
 			a.unlockedKey = "avatar_locked_X";
 			a.dataTableRef = table;
 			return a;
+		}
+
+		/// <summary>Clicks through to a reloaded gameplay scene and waits for its start panel.</summary>
+		static void Reload(params string[] clicks) {
+			World.Do(clicks);
+			World.StepUntil(() => CoreTests.Shown("Panel_START"), 300, "start panel");
+			World.Do("frames 3");
+		}
+
+		[Fact]
+		public void TestDriveLendsTheLockedRiderForItsDrivesOnly() {
+			CoreTests.ToMenu();
+			// a test drive of Pixel Pete, taken while Rookie was selected, with one drive left
+			DataVar<int> selection = Content.SettingsTable.GetInt("AvatarSelection"), trial = Content.SettingsTable.GetInt("TestDriveAvatar");
+			DataVar<int> drives = Content.StatsTable.GetInt("counter_test_drives");
+			selection.Value = trial.Value = 3;
+			drives.Value = 1;
+			Content.StatsTable.GetString("id_test_drive").Value = "ID_AVATAR_06";
+			Content.GlobalsTable.GetBool("first_time_user_experience").Value = false;
+			CoreTests.ToGameplay();
+			AvatarConfig pete = GameGlobals.Instance.avatars[3];
+			Assert.True(pete.locked && pete.isSelectableForPlay());
+			World.Do("click Ride");
+			Assert.Equal(0, drives.Value);
+
+			// none left: the trial is over and Rookie rides again
+			World.StepUntil(() => CoreTests.Shown("Panel_GAME_OVER"), 3000, "game over");
+			Reload("click Retry");
+			Assert.Equal(0, selection.Value);
+			Assert.Equal(-1, trial.Value);
+			Assert.Equal("", Content.StatsTable.GetString("id_test_drive").Value);
+			Assert.False(pete.isSelectableForPlay());
+			Assert.Equal("Rookie", CoreTests.Text("RiderName"));
+
+			// a trial rider unlocked meanwhile stays selected, and its trial is over
+			selection.Value = trial.Value = 3;
+			drives.Value = 2;
+			pete.Unlock();
+			Reload("click Riders", "frames 2", "click CharacterBack");
+			Assert.Equal(3, selection.Value);
+			Assert.Equal(-1, trial.Value);
+			Assert.Equal("Pixel Pete", CoreTests.Text("RiderName"));
 		}
 
 		[Fact]

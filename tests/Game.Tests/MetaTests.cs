@@ -80,7 +80,11 @@ namespace Game.Tests {
 			Assert.DoesNotContain(World.Logged("Flurry"), l => l.Contains("CharacterPurchased"));
 			Assert.Equal(0, Int(Content.SettingsTable, "AvatarSelection").Value);
 
-			World.Do("swipe left", "frames 2");
+			// Back leaves the name of the rider who rides, not of the one browsed to
+			World.Do("click CharacterBack");
+			Loaded("Panel_START");
+			Assert.Equal("Rookie", Text("RiderName"));
+			World.Do("click Riders", "frames 2", "swipe left", "frames 2", "swipe left", "frames 2");
 			Assert.Equal("Double Vision", Text("SelectName"));
 			World.Do("click SelectRider");
 			Loaded("Panel_START");
@@ -156,13 +160,30 @@ namespace Game.Tests {
 			Assert.True(pete.locked && pete.isSelectableForPlay());
 			Assert.InRange(Int(Content.TimersTable, "cooldown_next_test_drive").Value, 86300000, 86400000);
 
-			// shown again: the rated app asks no more, and the prize offer opens the prize machine
+			// shown again: the rated app asks no more, the video and the test drive wait out their
+			// cooldowns, the promo counts Pete's drives, and the prize offer opens the prize machine
 			World.Do("click Share", "click CloseShare");
 			World.StepUntil(() => Shown("Banner_PRIZE_OFFER"), 120, "banners again");
 			Assert.False(Shown("Banner_RATE_APP"));
+			Assert.False(Shown("Banner_VIDEO_PROMO"));
+			Assert.False(Shown("Banner_TEST_DRIVE"));
+			Assert.Equal("Pixel Pete", Text("PurchasePromoRider"));
+			Assert.Equal("Test Driving", Text("PurchasePromoDrives"));
+			Int(Content.TimersTable, "cooldown_video_promo").Value = 0;
+			Int(Content.TimersTable, "cooldown_next_test_drive").Value = 0;
+			World.Do("click Share", "click CloseShare");
+			World.StepUntil(() => Shown("Banner_PRIZE_OFFER"), 120, "banners again");
+			Assert.True(Shown("Banner_VIDEO_PROMO") && Shown("Banner_TEST_DRIVE"));
 			Assert.Equal("Play the prize machine! /  Award 1 rider", Text("PrizeOfferText"));
 			World.Do("click Banner_PRIZE_OFFER", "frames 2");
 			Assert.True(Shown("Panel_PRIZE_SELECT"));
+
+			// the next ride is Pete's, and uses one of his drives
+			World.Do("click PrizeBack");
+			Loaded("Panel_START");
+			World.Do("click Ride");
+			Assert.True(Logged("Flurry", "event StartPlay {Coins=" + coins.Value + ", Character=Pixel Pete}"));
+			Assert.Equal(2, Int(Content.StatsTable, "counter_test_drives").Value);
 		}
 
 		[Fact]
@@ -198,6 +219,21 @@ namespace Game.Tests {
 			cooldown.Value = 100;	// ... the two minutes are nearly over
 			World.StepUntil(() => Text("QuestText") == "Jump 5 ramps / 0 of 5", 30, "next quest");
 			Assert.Equal("Quest_Ramps", Content.StatsTable.GetString("quest_config_name").Value);
+
+			// a later session: its first ride counts the quest, and the banner shows that quest
+			World.Do("quit");
+			World.Relaunch();
+			World.StepUntil(() => World.Find<IXTADOR.Lanrirex.Menus.MainMenu>() != null, 600, "main menu");
+			CoreTests.ToGameplay();
+			Assert.Equal("Jump 5 ramps", Text("QuestInfo"));
+			World.Do("click Ride");
+			Int(Content.StatsTable, "counter_ramps_taken").Value++;
+			World.Do("frames 2");
+			Assert.Equal("Progress: 1", Text("QuestCount"));
+			World.StepUntil(() => Shown("Panel_GAME_OVER"), 3000, "game over");
+			World.StepUntil(() => Shown("Banner_QUEST"), 120, "banners");
+			World.Do("frames 2");
+			Assert.Equal("Jump 5 ramps / 1 of 5", Text("QuestText"));
 		}
 
 		[Fact]
