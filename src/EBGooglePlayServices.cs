@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Oblebex;
+using IXTADOR.Core;
 using IXTADOR.Lanrirex.Menus;
 using PlayGames;
 
@@ -29,6 +30,8 @@ public class EBGooglePlayServices
 	public void Init(EBExternalGameServices services)
 	{
 		this.services = services;
+		// The local tables are read (DataManager loads them when made) before the cloud merges into them.
+		DataManager localData = DataManager.Instance;
 		PlayGamesPlatform.SignIn((signedIn) => {
 			if (signedIn && CloudSaveEnabled) {
 				services.CloudLoad();

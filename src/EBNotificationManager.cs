@@ -60,6 +60,7 @@ public class EBNotificationManager
 	{
 		foreach (EBNotificationEndpoint endpoint in endpoints) {
 			endpoint.ClearDelivered();
+			endpoint.CancelAll();
 		}
 	}
 

@@ -83,13 +83,17 @@ namespace Game.Tests {
 			World.Do("click MusicMute", "frames 1");
 			Assert.True(Music.isPlaying);
 
+			World.Do("click MusicMute");	// muted into the ride, whose start unmutes it at its set volume
 			ToGameplay();
 			Assert.Equal("AUDIO_MUSIC_Gameplay", Music.clip.name);
+			Assert.Equal(0.25f, Music.volume, 3);
 			World.Do("click Riders", "frames 2", "click SelectRider", "frames 6");
 			Assert.Contains(Sources.Take(16), s => s.isPlaying && s.clip.name == "AUDIO_SFX_CharacterSelect_Select");
 			Assert.Equal(0.075f, Music.volume, 3);	// ducked to 30 %
 			World.Do("frames 60");
 			Assert.Equal(0.25f, Music.volume, 3);
+			World.Do("click Home", "frames 100");	// the ride ends without a crash: its engine loop stops
+			Assert.DoesNotContain(Sources.Skip(16).Take(2), s => s.isPlaying);
 		}
 
 		[Fact]

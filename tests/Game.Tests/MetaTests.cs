@@ -251,19 +251,24 @@ namespace Game.Tests {
 			// in the background the gift-less player is reminded in 12 hours, 3 and 7 days
 			World.Do("pause");
 			Assert.Equal(new[] { "2", "3", "4" }, LocalNotifications.Scheduled.Select(s => s.Split(' ')[0]));
-			World.Do("resume", "click PrizeBack");
+			World.Do("resume");
+			Assert.Empty(LocalNotifications.Scheduled);		// back: none stays pending
+			World.Do("click PrizeBack");
 			Loaded("Panel_START");
 			World.Do("click Home");
 			Loaded("Settings");
-			World.Do("click Settings", "frames 2", "click Leaderboards", "click Notifications", "pause", "resume");
+			World.Do("click Settings", "frames 2", "click Leaderboards", "click Notifications", "pause");
 			Assert.True(Logged("PlayGames", "leaderboards screen: best_distance Local Player " + best));
-			Assert.Empty(LocalNotifications.Scheduled);		// switched off: cancelled, none scheduled
+			Assert.Empty(LocalNotifications.Scheduled);		// switched off: none scheduled
 
-			// another device with cloud save on loads the riders and the best, not the coins
+			// another device that has played (its riders saved locked) with cloud save on loads the riders
+			// and the best, not the coins
 			string other = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(other, "cloud-saves"));
 			File.Copy(save, Path.Combine(other, "cloud-saves", "Save.sav"));
 			World.Launch(1, other);
+			World.Do("frames 10", "quit");
+			World.Relaunch();
 			PlayerPrefsUtil.SetBool(EBGooglePlayServices.CLOUD_SAVE_ENABLED_KEY, true);
 			LocalNotifications.LaunchNotificationId = 3;	// opened from the three-day reminder
 			World.StepUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600, "main menu");

@@ -103,8 +103,8 @@ namespace Game.Tests {
 			Assert.Equal(1, player.lane);
 			Assert.Equal(2f, player.transform.position.z, 2);
 			Assert.True(player.artContainer.position.z > 1.5f, "the art follows into the lane");
-			// a tap on the lower right half steers down, one outside the buttons does nothing
-			World.Do("tap 900 200", "tap 400 600", "frames 20");
+			// a tap on the lower right half steers down, one outside the buttons or a sideways swipe does nothing
+			World.Do("tap 900 200", "tap 400 600", "swipe left", "swipe right", "frames 20");
 			Assert.Equal(0, player.lane);
 			World.Do("swipe down", "frames 20");
 			Assert.Equal(-1, player.lane);
@@ -179,6 +179,7 @@ namespace Game.Tests {
 		[Fact]
 		public void AHelmetSavesOneHitAndTheNextCrashEndsTheRunWithItsDistanceSaved() {
 			Ride.Start(obstacles: false);
+			Ride.Globals.GetFloat("total_distance", true).Value = 100f;	// the earlier launches' total, as loaded
 			World.Do("frames 60");
 			Ride.Place("Helmet", 5f);
 			World.StepUntil(() => Ride.Globals.GetBool("helmet_on", true).Value, 120, "helmet on");
@@ -199,13 +200,13 @@ namespace Game.Tests {
 			World.StepUntil(() => Ride.Shown("Panel_GAME_OVER"), 300, "game over panel");
 			Assert.Equal(distance, Ride.Distance);
 			Assert.Equal(distance, Ride.Globals.GetFloat("best_distance", true).Value);
-			Assert.Equal(distance, Ride.Globals.GetFloat("total_distance", true).Value);
+			Assert.Equal(100f + distance, Ride.Globals.GetFloat("total_distance", true).Value);
 			Assert.Equal(distance, PlayerPrefs.GetFloat("GameGlobalsTable.FLOAT.best_distance"));
 			Assert.Contains(World.Logged("PlayGames"), l => l.Contains("score " + Mathf.CeilToInt(distance)));
 			Assert.Contains(World.Logged("Flurry"), l => l.Contains("GameOver"));
 			// the total is added after the game-over save: the next save (the app sent away) keeps it
 			World.Do("pause");
-			Assert.Equal(distance, PlayerPrefs.GetFloat("GameGlobalsTable.FLOAT.total_distance"));
+			Assert.Equal(100f + distance, PlayerPrefs.GetFloat("GameGlobalsTable.FLOAT.total_distance"));
 		}
 
 		[Fact]

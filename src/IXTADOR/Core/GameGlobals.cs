@@ -221,7 +221,7 @@ namespace IXTADOR.Core
 
         public float totalDistance
         {
-            get { return m_totalDistance; }
+            get { return GameGlobalTable.GetFloat("total_distance", true).Value; }
             set
             {
                 m_totalDistance = value;

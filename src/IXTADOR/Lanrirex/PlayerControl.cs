@@ -295,6 +295,7 @@ namespace IXTADOR.Lanrirex
 
 			UnsubscribeGameEvents();
 			UnsubscribeCharacterSelection();
+			PlayEngine(false);
 
 			GameGlobals.Instance.state = eGameState.GameOver;
 		}

@@ -5,7 +5,7 @@ namespace IXTADOR.Lanrirex
 {
 	/// <summary>
 	/// Turns the player's input into the active controls' buttons: a button's key, a tap (press and
-	/// release without a swipe) inside its screen rect (pixels, origin bottom left), and, with
+	/// release that barely moved) inside its screen rect (pixels, origin bottom left), and, with
 	/// swipeControls on, a vertical swipe for the Up or Down buttons that allow swipes. Input is
 	/// read once a frame; VirtualButtonTest hands out what was pressed since the last test, so a
 	/// press in a frame without a physics step is kept for the next step.
@@ -104,7 +104,7 @@ namespace IXTADOR.Lanrirex
 			if (!Input.GetMouseButton(0))
 			{
 				m_Touching = false;
-				if (!m_Swiped)
+				if (!m_Swiped && drag.magnitude < swipeDistance * Screen.height)
 				{
 					for (int i = 0; i < buttons.Length; i++)
 					{

@@ -224,6 +224,7 @@ namespace IXTADOR.Core.Audio
 				else
 				{
 					musicLoops[i].sealedIsStupid.UnPause();
+					musicLoops[i].sealedIsStupid.volume = musicLoops[i].initialVolume * musicVolume.Value;
 				}
 			}
 
