@@ -86,6 +86,10 @@ namespace IXTADOR.Lanrirex.Banners
 			button.onClick.AddListener(banner.OnBannerClicked);
 		}
 
+		/// <summary>
+		/// Whether the entry waits out its cooldown: the video banner's, or the test drive's (an
+		/// avatar banner without "purchase_promo").
+		/// </summary>
 		static bool IsCoolingDown(BannerEntry entry)
 		{
 			DataTable timers = DataManager.Instance.GetTableByName("GameTimers");
