@@ -283,9 +283,8 @@ namespace IXTADOR.Lanrirex.Menus {
 		/// Mutes music and sound effects, keeping the settings to put back on unmute.
 		/// </summary>
 		public void MuteGameAudio() {
-			DataTable settings = DataManager.Instance.GetTableByName("GameSettings");
-			DataVar<bool> music = settings.GetBool("MUSICMuted", true);
-			DataVar<bool> sfx = settings.GetBool("SFXMuted", true);
+			DataVar<bool> music = Settings.GetBool("MUSICMuted", true);
+			DataVar<bool> sfx = Settings.GetBool("SFXMuted", true);
 			if (!audioMutedByMenus) {
 				savedMusicMuted = music.Value;
 				savedSFXMuted = sfx.Value;
@@ -300,9 +299,8 @@ namespace IXTADOR.Lanrirex.Menus {
 				return;
 			}
 			audioMutedByMenus = false;
-			DataTable settings = DataManager.Instance.GetTableByName("GameSettings");
-			settings.GetBool("MUSICMuted", true).Value = savedMusicMuted;
-			settings.GetBool("SFXMuted", true).Value = savedSFXMuted;
+			Settings.GetBool("MUSICMuted", true).Value = savedMusicMuted;
+			Settings.GetBool("SFXMuted", true).Value = savedSFXMuted;
 		}
 
 		#endregion
