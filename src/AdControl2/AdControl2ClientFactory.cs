@@ -9,8 +9,8 @@ namespace AdControl2
 	{
 		internal static AdControl2.Common.IAdControl2Client getAdControl2Client(AdControl2.Common.IAdControl2Listener listener, string paramsName)
 		{
-			// Any non-editor player gets the Android client, even on other platforms.
-			if (Application.isEditor) {
+			// Only an Android player has the Java bridge the Android client needs.
+			if (Application.isEditor || Application.platform != RuntimePlatform.Android) {
 				return new AdControl2.Common.InactiveClient(listener);
 			}
 
