@@ -90,6 +90,8 @@ namespace Game.Tests {
 			World.Do("click Riders", "frames 2", "click SelectRider", "frames 6");
 			Assert.Contains(Sources.Take(16), s => s.isPlaying && s.clip.name == "AUDIO_SFX_CharacterSelect_Select");
 			Assert.Equal(0.075f, Music.volume, 3);	// ducked to 30 %
+			World.StepUntil(() => Music.volume > 0.076f, 60, "fade up");
+			Assert.InRange(Music.volume, 0.08f, 0.2f);	// fades back up step by step
 			World.Do("frames 60");
 			Assert.Equal(0.25f, Music.volume, 3);
 			World.Do("click Home", "frames 100");	// the ride ends without a crash: its engine loop stops

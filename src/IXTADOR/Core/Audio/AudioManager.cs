@@ -396,17 +396,17 @@ namespace IXTADOR.Core.Audio
 		}
 
 		/// <summary>
-		/// FadeDirection always gets the sign of currVol minus fadeTo, so a fade with duck towards
-		/// a lower target raises the volume first and is clamped by the other branch.
+		/// FadeDirection is the span from the music's current volume to fadeTo, so each step moves
+		/// towards the target, up or down.
 		/// </summary>
 		public void StartMusicFade( float duration, float fadeTo, float fadeTime, bool duck )
 		{
 			if( musicLoops[0] != null )
 			{
-				float currVol = musicLoops[0].initialVolume * musicVolume.Value;
+				float currVol = musicLoops[0].sealedIsStupid.volume;
 				if( fadeTo > currVol  )
 				{
-					FadeDirection = (currVol - fadeTo);
+					FadeDirection = (fadeTo - currVol);
 				}
 				else
 				{
