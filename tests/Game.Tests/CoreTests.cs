@@ -56,6 +56,12 @@ namespace Game.Tests {
 			Assert.InRange(Content.TimersTable.GetInt("cooldown_free_gift").Value, left - 1000, left);
 			Assert.Equal(0, Content.TimersTable.GetInt("cooldown_gift_info").Value);	// stops at zero
 			Assert.Equal(0, Content.TimersTable.GetInt("cooldown_next_quest").Value);
+			// a later scene holding its own DataManager loads nothing over the session's values
+			Content.GlobalsTable.GetInt("coins").Value = 777;
+			UnityEngine.Object.Instantiate(Resources.Load("_DataManager"));
+			World.Do("frames 1");
+			Assert.Equal(777, Content.GlobalsTable.GetInt("coins").Value);
+			Assert.InRange(Content.TimersTable.GetInt("cooldown_free_gift").Value, left - 1100, left);
 
 			World.Do("quit");
 			World.Relaunch();

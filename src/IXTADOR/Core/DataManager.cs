@@ -75,7 +75,11 @@ namespace IXTADOR.Core
 		
 		void OnEnable()
 		{
-			Load();
+			// A duplicate destroyed in Awake loads nothing over the session's tables.
+			if( Instance == this )
+			{
+				Load();
+			}
 		}
 		
 		/// <summary>
