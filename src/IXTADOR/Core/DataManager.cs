@@ -115,7 +115,7 @@ namespace IXTADOR.Core
 			}
 
 			// Elapsed wall time since the last Save. It is zero on first run, and it is cut to int
-			// milliseconds below, which overflows after about 24 days away.
+			// milliseconds below, at most int.MaxValue (about 24 days).
 			System.TimeSpan duration = System.TimeSpan.FromMilliseconds(currentDateTime.Subtract( oldDateTime ).TotalMilliseconds);
 
 			for( int i = 0; i < dataTables.Length; i++ )
@@ -131,7 +131,7 @@ namespace IXTADOR.Core
 			CooldownTimers ct = GetComponent<CooldownTimers>();
 			if( ct != null )
 			{
-				ct.Adjust((int)(duration.TotalMilliseconds));
+				ct.Adjust((int)System.Math.Min(duration.TotalMilliseconds, int.MaxValue));
 			}
 		}
 		
