@@ -173,6 +173,18 @@ namespace Game.Tests {
 		}
 
 		[Fact]
+		public void PreviewSnapshotsKeepOnlyTheLastTexture() {
+			ToMenu();
+			ToGameplay();
+			World.Find<KodakMoment>().PreviewMode = true;	// a capture every frame
+			World.Do("frames 1");
+			Texture2D first = KodakMoment.LastSavedSnapshot;
+			World.Do("frames 1");
+			Assert.NotSame(first, KodakMoment.LastSavedSnapshot);
+			Assert.True(first == null);	// the earlier one destroyed
+		}
+
+		[Fact]
 		public void SupportMailCarriesTheStateAndSettings() {
 			ToMenu();
 			World.Do("click Settings", "frames 2", "slide SoundVolume 0.25", "click Shaders", "frames 1", "click Support");

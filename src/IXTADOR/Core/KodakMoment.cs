@@ -111,7 +111,9 @@ namespace IXTADOR.Core {
 					GeneralUtil.CopyAllActiveMonoBehaviors(PlayerCamera.gameObject, polaroid.gameObject,
 						PlayerCameraMonoBehaviorTypeBlacklist);
 
-                // Each capture makes a new Texture2D. The earlier one is not destroyed here.
+                // Each capture makes a new Texture2D, so the earlier one is destroyed.
+                if(LastSavedSnapshot != null)
+                    Destroy(LastSavedSnapshot);
                 LastSavedSnapshot = Tools.GetRTPixels(polaroid, polaroid.targetTexture);
 
 				bSavePolaroid = false;
