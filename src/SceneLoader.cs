@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -43,9 +44,14 @@ public class SceneLoader: MonoBehaviour {
 			}
 		}
 
-		// Adding or removing a listener from inside onScenesLoaded changes the list mid-loop and
-		// throws.
-		foreach (SceneLoaderListener listener in listeners) {
+		// The additive loads complete on the next frame, so the listeners are told then.
+		StartCoroutine (NotifyListeners ());
+	}
+
+	private IEnumerator NotifyListeners() {
+		yield return null;
+		// A copy, so a listener may add or remove itself inside onScenesLoaded.
+		foreach (SceneLoaderListener listener in listeners.ToArray ()) {
 			listener.onScenesLoaded ();
 		}
 	}

@@ -39,6 +39,21 @@ namespace Game.Tests {
 		static AudioSource[] Sources => AudioManager.Instance.GetComponents<AudioSource>();
 		static AudioSource Music => Sources[18];	// 16 one-shot channels, 2 loop channels, then music
 
+		/// <summary>Notes the loaded scenes when the scene loader reports them loaded.</summary>
+		class ScenesHeard : SceneLoaderListener {
+			public string scenes;
+			public void onScenesLoaded() => scenes = Commands.Screen().First();
+		}
+
+		[Fact]
+		public void SceneLoaderTellsItsListenersOnceTheScenesAreLoaded() {
+			World.Launch();
+			var heard = new ScenesHeard();
+			World.Find<SceneLoader>().AddListener(heard);
+			World.StepUntil(() => heard.scenes != null, 10, "scenes loaded");
+			Assert.Equal("scenes: Loading, Services, CrashReporting", heard.scenes);
+		}
+
 		[Fact]
 		public void ProgressIsSavedAndCooldownsRunAlsoWhileAway() {
 			ToMenu();
