@@ -26,7 +26,7 @@ public class UnitySingleton<T> : MonoBehaviour where T : MonoBehaviour
     {
         get
         {
-            // Once any instance is destroyed, Instance returns null from then on and never
+            // Once the application quits, Instance returns null from then on and never
             // recreates.
             if (applicationIsQuitting)
             {
@@ -73,10 +73,10 @@ public class UnitySingleton<T> : MonoBehaviour where T : MonoBehaviour
     }
 
     /// <summary>
-    /// Set on any destroy, not only at quit, so destroying the singleton in a scene change also
-    /// disables Instance. Overrides should call base.
+    /// Set at quit only, so an instance or duplicate destroyed in play leaves Instance working.
+    /// Overrides should call base.
     /// </summary>
-    public virtual void OnDestroy()
+    public virtual void OnApplicationQuit()
     {
         applicationIsQuitting = true;
     }

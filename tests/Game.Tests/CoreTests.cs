@@ -224,6 +224,11 @@ namespace Game.Tests {
 				() => calls.Add("rewarded"), () => calls.Add("closed"));
 			Assert.Equal(new[] { "failed" }, calls);
 			Assert.Contains("[Log] AdControl: no rewarded video shown", Engine.LogLines);
+			// a duplicate in the menu scene goes with it; the kept manager stays
+			var manager = MULAdControl2Manager.Instance;
+			new GameObject("Ads").AddComponent<MULAdControl2Manager>();
+			ToGameplay();
+			Assert.Same(manager, MULAdControl2Manager.Instance);
 		}
 
 		[Fact]
