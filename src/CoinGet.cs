@@ -29,10 +29,9 @@ public class CoinGet : MonoBehaviour
 	public Action CompletionCallback;
 
 	// Use this for initialization
-	void Start ()
+	void Awake ()
 	{
-		// Assigned in Start, after the first OnEnable, so the first play scales the glow toward
-		// zero instead of this size.
+		// Assigned in Awake, before the first OnEnable plays the animation.
 		FinalGlowScale = new Vector3 (5.0f, 0.75f, 1.0f);
 	}
 

@@ -12,19 +12,23 @@ namespace IXTADOR.Core
 	{
 		public DataTable timers;
 
+		// The fraction of a millisecond not yet counted, carried to the next frame.
+		private float msCarry = 0;
+
 		void Update()
 		{
 			if( timers != null )
 			{
 				Dictionary<string, DataVar<int>> intVars = timers.GetInts();
+				msCarry += 1000.0f*Time.deltaTime;
+				int ms = (int)msCarry;
+				msCarry -= ms;
 				
 				foreach( DataVar<int> val in intVars.Values )
 				{
 					if( val.Value > 0 )
 					{
-						// Truncating to int drops fractions each frame, e.g. 16.9 ms counts as 16,
-						// so timers run slightly slow.
-						val.Value -= (int)(1000.0f*Time.deltaTime);
+						val.Value -= ms;
 						if( val.Value < 0 )
 						{
 							val.Value = 0;

@@ -68,7 +68,9 @@ namespace IXTADOR.Core
 			FinalCamera.gameObject.SetActive(true);
 			
 			// Crops using imageX, imageY, imageWidth and imageHeight. With the defaults of 0, the
-			// read rect is empty.
+			// read rect is empty. The earlier screenshot is destroyed first.
+			if(LastSavedScreenshot != null)
+				Destroy(LastSavedScreenshot);
 			LastSavedScreenshot = Tools.GetRTPixels(FinalCamera, FinalCamera.targetTexture, imageX, imageY, imageWidth, imageHeight);
 			FinalOutput.texture = LastSavedScreenshot;
 

@@ -54,11 +54,11 @@ namespace IXTADOR.Core.Game {
         private DataTable questDataTable;
 
         /// <summary>
-        /// No bounds check. A stored quest_index at or past availableQuests.Length throws here.
+        /// A stored quest_index at or past availableQuests.Length (a shorter list) wraps around it.
         /// </summary>
         private DataTable GetDataTableFromTableIndex(int index)
         {
-            return (availableQuests[index] as DataTable);
+            return (availableQuests[index % availableQuests.Length] as DataTable);
         }
 
         public static QuestManager Instance
