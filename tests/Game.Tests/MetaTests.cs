@@ -149,6 +149,15 @@ namespace Game.Tests {
 			Assert.Single(World.Logged("URL"));
 			Assert.True(Content.StatsTable.GetBool("user_rated_app").Value);
 
+			Assert.Empty(World.Logged("Notifications"));
+			// the third gift waits an hour and asks to allow reminders; the panel left and shown again
+			// while its coins tick, they all arrive and the wallet shows them
+			giftCooldown.Value = 1;
+			World.Do("frames 2", "click Banner_FREE_GIFT", "frames 10", "click Share", "click CloseShare");
+			int total = coins.Value + Int(Content.GlobalsTable, "award_coins").Value;
+			World.StepUntil(() => coins.Value == total && Text("Wallet") == "Coins: " + total, 600, "third gift in the wallet");
+			World.StepUntil(() => Logged("Notifications", "permission requested: granted"), 300, "reminders asked");
+
 			// the test drive lends Pixel Pete for three rides and closes the banners
 			World.Do("click Banner_TEST_DRIVE", "frames 2");
 			Assert.False(Shown("Banner_FREE_GIFT"));
@@ -206,17 +215,19 @@ namespace Game.Tests {
 			Assert.Equal("Quest Completed!", Content.UITable.GetString("UI_QuestDescription").Value);
 			Assert.Equal("COLLECT / QUEST PRIZE", Text("QuestText"));
 
+			Content.Quests[1].GetInt("cooldown_mins").Value = 60;	// the next quest waits an hour: reminders are asked for
 			Assert.InRange(Collect("Banner_QUEST"), 100, 200);
 			Assert.False(Shown("Banner_QUEST"));
 			Assert.Equal(1, Int(Content.GlobalsTable, "quest_index").Value);
 			Assert.False(Content.StatsTable.GetBool("quest_config_active").Value);
 			DataVar<int> cooldown = Int(Content.TimersTable, "cooldown_next_quest");
-			Assert.InRange(cooldown.Value, 110000, 120000);	// the next quest's own 2 minutes
+			Assert.InRange(cooldown.Value, 3590000, 3600000);	// the next quest's own hour
+			World.StepUntil(() => Logged("Notifications", "permission requested: granted"), 300, "reminders asked");
 
 			World.Do("click Share", "click CloseShare");
 			World.StepUntil(() => Shown("Banner_QUEST"), 120, "banners again");
 			Assert.StartsWith("Next quest in / ", Text("QuestText"));
-			cooldown.Value = 100;	// ... the two minutes are nearly over
+			cooldown.Value = 100;	// ... the hour is nearly over
 			World.StepUntil(() => Text("QuestText") == "Jump 5 ramps / 0 of 5", 30, "next quest");
 			Assert.Equal("Quest_Ramps", Content.StatsTable.GetString("quest_config_name").Value);
 

@@ -192,9 +192,9 @@ namespace IXTADOR.Lanrirex.Banners
                 coins.Value += randomValue;
                 int total_coins = GameGlobals.Instance.GameGlobalTable.GetInt("coins", true).Value;
 
-                // The cooldown is still the old value here, so this tests the cooldown that just
-                // ended; 3,600,000 ms (one hour) or more counts as long.
-                bool wasLongCooldown = (int)(cooldownTimer.Value / 1000) > 3599;
+                // The timer still holds the cooldown that just ended, so this tests the new one;
+                // 3,600,000 ms (one hour) or more counts as long.
+                bool wasLongCooldown = (int)(num_seconds_cooldown / 1000) > 3599;
 
                 MenuManager.Instance.AwardUserCoinsWithAnimation(wasLongCooldown ?
                     new Action(EBExternalGameServices.Instance.NotificationsManager.RequestNotificationsPermission) : null

@@ -168,8 +168,9 @@ namespace IXTADOR.Lanrirex.Banners
 
 				var total_coins = GameGlobals.Instance.GameGlobalTable.GetInt("coins", true).Value;
 
-				// This tests the cooldown value that is current at award time.
-				bool wasLongCooldown = (int)(cooldownTimer.Value/1000) > 3599;
+				// The timer is set after the quest moves on, so this tests the next quest's cooldown.
+				DataTable nextQuest = QuestManager.Instance.availableQuests[(QuestManager.Instance.questIndex + 1) % QuestManager.Instance.availableQuests.Length];
+				bool wasLongCooldown = (int)(GetCooldownTimerFromDataTable(nextQuest, 0, 1)/1000) > 3599;
 
 				MenuManager.Instance.AwardUserCoinsWithAnimation(wasLongCooldown ?
 						new System.Action(EBExternalGameServices.Instance.NotificationsManager.RequestNotificationsPermission) : null

@@ -127,6 +127,13 @@ namespace IXTADOR.Lanrirex.UI
 			yield return null;
 		}
 
+		void OnDisable()
+		{
+			// A tick stopped here is started again by Update once the object is back.
+			StopAllCoroutines();
+			bAwarding = false;
+		}
+
 		bool AwardAmount(int div)
 		{
 			int val = dataVarAward.Value;
