@@ -95,7 +95,9 @@ namespace Game.Tests {
 		[Fact]
 		public void PrizeMachineSpendsCoinsAndUnlocksTheRiderItReveals() {
 			ToGameplay(600);
-			World.Do("click Prize", "frames 20", "click Spin", "frames 2");
+			World.Do("click Prize", "frames 20");
+			Assert.True(Shown("PhaseSpin"));
+			World.Do("click Spin", "frames 2");
 			Assert.Equal(100, Int(Content.GlobalsTable, "coins").Value);
 			int slot = Enumerable.Range(0, 3).Single(i => Shown("PrizeArrow" + i));
 			string name = Obj("PrizeSlot" + slot).GetComponentsInChildren<Text>(true).First(t => t.name == "Text_AvatarName").text;

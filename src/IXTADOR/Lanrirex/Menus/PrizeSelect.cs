@@ -58,7 +58,7 @@ namespace IXTADOR.Lanrirex.Menus
 		public float radius = 6.5f;
 
 
-		void Start()
+		void Awake()
 		{
 			costToPlay = GameGlobals.Instance.GameGlobalTable.GetInt("cost_per_prize_machine_play", true);
 
