@@ -220,6 +220,7 @@ namespace IXTADOR.Lanrirex.Menus
 			}
 
 			RemoveOnTouchHandlers();
+			characterSelection.OnChanged -= Handler_OnCharacterSelectionChanged;
 		}
 
 		void RedisplayAvatars()

@@ -42,7 +42,7 @@ namespace IXTADOR.Lanrirex.UI
 
         private void OnDisable()
         {
-            StopCoroutine(ExitTransition());
+            StopAllCoroutines();
         }
 
         #endregion

@@ -25,8 +25,8 @@ namespace IXTADOR.Lanrirex.UI
 			if(m_pImage && displayOptions != null)
 			{
 				// Wraps the value into the sprite list. For example, 5 with 3 sprites picks index
-				// 2. A negative value such as the -1 default gives a negative index.
-				int index = GetVar() % displayOptions.Length;
+				// 2, and a negative value such as the -1 default wraps from the end.
+				int index = (GetVar() % displayOptions.Length + displayOptions.Length) % displayOptions.Length;
 				m_pImage.sprite = displayOptions[index];
 			}
 		}

@@ -15,7 +15,7 @@ namespace IXTADOR.Lanrirex.UI
 			if(m_pText && displayOptions != null)
 			{
 				// Same wrap as the image variant, but only for a TextMeshPro label.
-				int index = GetVar() % displayOptions.Length;
+				int index = (GetVar() % displayOptions.Length + displayOptions.Length) % displayOptions.Length;
 				m_pText.text = displayOptions[index];
 			}
 		}
