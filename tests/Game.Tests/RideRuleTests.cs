@@ -58,11 +58,12 @@ namespace Game.Tests {
 			// a first-time rider gets the tutorial's segments in order, then the next bracket
 			GameTrackRandomization dealer = Dealer();
 			Assert.Equal(new[] { "T1", "T2", "T3" }, new[] { Next(dealer), Next(dealer), Next(dealer) });
+			dealer.AdvanceTrackTimer(30f);	// the tutorial's time is not the next bracket's
 			var warmUp = Enumerable.Range(0, 20).Select(i => { dealer.AdvanceTrackTimer(1f); return Next(dealer); }).ToList();
 			Assert.All(warmUp, s => Assert.StartsWith("W", s));
 			Assert.Contains("W3", warmUp);
 			// a random bracket is left once its time is up, with the clock started again
-			dealer.AdvanceTrackTimer(21f);
+			dealer.AdvanceTrackTimer(22f);
 			Next(dealer);
 			Assert.Equal(0f, dealer.trackTime);
 			dealer.AdvanceTrackTimer(100f);

@@ -108,6 +108,7 @@ namespace IXTADOR.Lanrirex
                     {
                         trackTime = 0.0f;  // new track time
                         bracketIndex++;
+                        bracket = trackBrackets[bracketIndex];
                         serialIndex = 0;
                     }
                 }
@@ -124,10 +125,11 @@ namespace IXTADOR.Lanrirex
                 // the last bracket the index only wraps to 0.
                 if (randomTrackIndex >= randomSegment.trackSegments.Length)
                 {
-                    serialIndex = 0;
+                    serialIndex = 1;    // index 0 is returned now
                     randomTrackIndex = 0;
                     if ( bracketIndex < trackBrackets.Length-1 )
                     {
+                        trackTime = 0.0f;  // new track time
                         bracketIndex++;
                         bracket = trackBrackets[bracketIndex];
                         randomSegment = bracket.WeightedBucketIndex();
