@@ -101,6 +101,13 @@ namespace Game.Tests {
 		}
 
 		[Fact]
+		public void TheSpeedBuildsUpOverTheRide() {
+			StartRide();	// the content's config: 120 s toward the maximum speed
+			World.Do("frames 1200");
+			Assert.True(Ride.Speed > BaseSpeed * 1.2f, "speed " + Ride.Speed + " from " + BaseSpeed);
+		}
+
+		[Fact]
 		public void CumulativeBoostTimeAddsOntoSpeedUpsAndIsReplacedByASlowDown() {
 			StartRide();	// the content's config: boost time is cumulative
 			// button boost (2.5 s) onto a running button boost: 5 s

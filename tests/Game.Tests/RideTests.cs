@@ -136,13 +136,13 @@ namespace Game.Tests {
 			Assert.True(Ride.Globals.GetBool("boosting", true).Value);
 			Assert.Equal(1, Ride.Stat("counter_boosters_taken"));
 			// the button's boost lasts its 2.5 s, then the bike eases back
-			World.StepUntil(() => Ride.Speed < cruising * 1.05f, 300, "boost over");
+			World.StepUntil(() => Ride.Speed < Ride.Player.speed * 1.05f, 300, "boost over");
 
 			Ride.Place("SpeedUpPad", 5f);
 			World.StepUntil(() => Ride.Stat("counter_boosters_taken") == 2, 120, "speed pad");
 			World.Do("frames 45");
 			Assert.True(Ride.Speed > cruising * 1.4f, "speed pad " + Ride.Speed);
-			World.StepUntil(() => Ride.Speed < cruising * 1.05f, 300, "speed pad over");
+			World.StepUntil(() => Ride.Speed < Ride.Player.speed * 1.05f, 300, "speed pad over");
 
 			GameObject ramp = Ride.Place("Ramp", 5f);
 			World.StepUntil(() => Ride.Stat("counter_ramps_taken") == 1, 120, "ramp taken");

@@ -1255,7 +1255,7 @@ namespace IXTADOR.Lanrirex
 		float boostFactor = 1f;
 		float boostTimer = 0f;
 		float timeToAdjustedSpeed;
-		float normalizedTimeToAdjustedSpeed;
+		float normalizedTimeToAdjustedSpeed = 1f;	// no adjustment under way: the speed follows its base
 		float tSpeedAdjustDelta;
 		int camType;
 
@@ -1406,9 +1406,9 @@ namespace IXTADOR.Lanrirex
 				dSpeed = 0;
 			}
 
-			// The speed field is left unchanged here, so basespeed is a fixed blend of speed and
-			// maxTargetSpeed rather than a value that builds up over time.
-			float basespeed = Mathf.Lerp(speed, GameGlobals.Instance.activeGameConfig.maxTargetSpeed, dSpeed);
+			// Each step moves speed a little toward maxTargetSpeed, so it builds up over time.
+			speed = Mathf.Lerp(speed, GameGlobals.Instance.activeGameConfig.maxTargetSpeed, dSpeed);
+			float basespeed = speed;
 			float boostedSpeed = basespeed * boostFactor;
 
 			// normalizedTimeToAdjustedSpeed only grows until SetSpeedAdjustDuration sets it back
