@@ -210,6 +210,29 @@ namespace Game.Tests {
 		}
 
 		[Fact]
+		public void ARiderWithoutHelmetModelOrRagdollBoostsLosesTheHelmetAndCrashesToGameOver() {
+			CoreTests.ToMenu();
+			AvatarConfig rider = GameGlobals.Instance.avatars[0];
+			rider.helmetPrefab = null;
+			rider.gameplayPrefab.transform.Find("Ragdoll").tag = "Untagged";
+			rider.vfxBoostPrefab = Engine.CreatePrefab("Sparks");	// an effect that follows nothing
+			Ride.Globals.GetBool("first_time_user_experience", true).Value = false;
+			CoreTests.ToGameplay();
+			GameGlobals.Instance.activeGameConfig.disableObstacles = true;
+			World.Do("click Ride", "frames 30", "key Space", "frames 30");
+			Assert.True(Ride.Globals.GetBool("boosting", true).Value);
+
+			Ride.Place("Helmet", 5f);
+			World.StepUntil(() => Ride.Int("protection") == 1, 120, "helmet on");
+			Ride.Place("Barrel", 5f);
+			World.StepUntil(() => Ride.Stat("counter_helmet_saves") == 1, 120, "helmet save");
+			Assert.Equal(0, Ride.Int("protection"));
+			World.Do("frames 90");
+			Ride.Place("Barrel", 5f);
+			World.StepUntil(() => Ride.State == eGameState.GameOver, 900, "game over");
+		}
+
+		[Fact]
 		public void TheFirstRideStopsAtTheSwipePromptUntilTheRightSwipe() {
 			Ride.Start(firstTime: true);
 			PlayerControl player = Ride.Player;

@@ -481,10 +481,6 @@ namespace IXTADOR.Lanrirex
 				{
 					tt.refTransform = artContainer;
 				}
-				else
-				{
-					tt.enabled = false;
-				}
 			}
 
 			return vfxGO;
@@ -675,6 +671,12 @@ namespace IXTADOR.Lanrirex
 						{
 							riderInst.transform.SetParent(rigidbodyTransform);
 							rigidbodyTransform.gameObject.SetActive(true);
+							// A rider without a ragdoll flies as the capsule, which the wipeout follows.
+							if (!hasRagdoll)
+							{
+								RagdollTransform = rigidbodyTransform;
+								RagdollTopRB = rigidbodyTransform.GetComponent<Rigidbody>();
+							}
 						}
 					}
 				}
@@ -972,10 +974,11 @@ namespace IXTADOR.Lanrirex
 			MeshRenderer mr = helmetWithRB.GetComponentInChildren<MeshRenderer>();
 			MeshFilter mf = helmetWithRB.GetComponentInChildren<MeshFilter>();
 
-			if (mr != null && mf != null)
+			// An avatar without a helmet prefab wears no attachment, and the thrown helmet keeps its own look.
+			if (mr != null && mf != null && riderAttachmentInst != null)
 			{
-				// The thrown helmet takes its mesh and material from the worn attachment. This
-				// needs riderAttachmentInst to exist with a renderer and a filter.
+				// The thrown helmet takes its mesh and material from the worn attachment, which
+				// needs a renderer and a filter.
 				MeshRenderer attMR = riderAttachmentInst.GetComponentInChildren<MeshRenderer>();
 				MeshFilter attMF = riderAttachmentInst.GetComponentInChildren<MeshFilter>();
 
