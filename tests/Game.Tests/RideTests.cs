@@ -177,6 +177,17 @@ namespace Game.Tests {
 		}
 
 		[Fact]
+		public void APlaceholderWhoseSetIsEmptyLeavesTheTrackWithoutAPickup() {
+			Ride.Start(obstacles: false);
+			foreach (WeightedSelection.WeightedSet set in Ride.Tile("WeightedPickup").GetComponent<WeightedComponentSelector>().activeWhenFalse.weightSets)
+				set.collection = new WeightedSelection.WeightedObject[0];
+			GameObject placeholder = Ride.Place("WeightedPickup", 20f);
+			World.Do("frames 2");
+			Assert.False(placeholder.activeSelf);
+			Assert.Empty(World.Logged("Exception"));
+		}
+
+		[Fact]
 		public void AHelmetSavesOneHitAndTheNextCrashEndsTheRunWithItsDistanceSaved() {
 			Ride.Start(obstacles: false);
 			Ride.Globals.GetFloat("total_distance", true).Value = 100f;	// the earlier launches' total, as loaded

@@ -98,7 +98,7 @@ namespace IXTADOR.Lanrirex
                 float choice = UnityEngine.Random.Range(0.0f, sum);
 
                 int idx = 0;
-                if (collection == null)
+                if (collection == null || collection.Length == 0)
                 {
                     return null;
                 }
@@ -118,8 +118,7 @@ namespace IXTADOR.Lanrirex
                     choice = choice - item.weight;
                 }
 
-                // Index 0 is the fallback. An empty collection reaches here with no elements and
-                // would index past the end.
+                // Index 0 is the fallback.
                 return collection[idx].prefabRef;
             }
         }
