@@ -20,9 +20,7 @@ namespace IXTADOR.Lanrirex.VFX
 		{
 			if (particleInst != null)
 			{
-                // The local position is written as a world position, so the two match only when
-                // the parent sits at the origin.
-                particleInst.transform.position = gameObject.transform.localPosition;
+                particleInst.transform.position = gameObject.transform.position;
 			}
 		}
 
@@ -31,7 +29,7 @@ namespace IXTADOR.Lanrirex.VFX
             if (particleRef != null)
             {
                 particleInst = CFX_SpawnSystem.GetNextObject(particleRef, true);
-                particleInst.transform.position = gameObject.transform.localPosition;
+                particleInst.transform.position = gameObject.transform.position;
             }
         }
 
