@@ -244,6 +244,7 @@ namespace IXTADOR.Lanrirex
         public void SetView( int view )
         {
             xTgt = GameGlobals.Instance.activeGameConfig.cameraConfiguration.startCamera;
+            tgtTime = 0f;   // each switch runs its own transition
         }
     }
 }
