@@ -189,8 +189,8 @@ namespace IXTADOR.Lanrirex
             if ( laneData[index] != null )
             {
                 Vector3 shift = spawnTarget.localPosition;
-                // Pulls the spawn back by the fractional part of t1, so rows placed on frames that
-                // overshoot stay evenly spaced.
+                // Pulls the spawn back by how far t1 has passed the row's start, so rows placed on
+                // frames that overshoot stay evenly spaced.
                 shift.x -= decodeShift;
 
 
@@ -216,7 +216,7 @@ namespace IXTADOR.Lanrirex
             }
             // ensures the track decoder can go through all elements in the segment before a new one
             int index = (int) (t1 / 2.0f);
-            decodeShift = t1 - Mathf.Floor(t1);
+            decodeShift = t1 - index * 2.0f;
             // A large speed step can skip index values, but at most one row is decoded per frame.
             // Rows are therefore never lost, only delayed.
             if (index > lastIndex)
@@ -251,7 +251,7 @@ namespace IXTADOR.Lanrirex
             lastTrackSegmentSpawnedVar.Value = track.name;
             int index = (int)(t1 / 2.0f);
 
-            decodeShift = t1 - Mathf.Floor(t1);
+            decodeShift = t1 - index * 2.0f;
 
             if (index > lastIndex)
             {
