@@ -221,8 +221,10 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void ARiderWithoutHelmetModelOrRagdollBoostsLosesTheHelmetAndCrashesToGameOver() {
-			CoreTests.ToMenu();
+		public void RidersWithoutSomePartsStillBoostLoseTheHelmetAndEndTheRun() {
+			World.Launch();
+			Content.Avatars[1].dataTableRef = null;	// a rider whose lock is kept in no table
+			World.StepUntil(() => World.Find<MainMenu>() != null, 600, "main menu");
 			AvatarConfig rider = GameGlobals.Instance.avatars[0];
 			rider.helmetPrefab = null;
 			rider.gameplayPrefab.transform.Find("Ragdoll").tag = "Untagged";
@@ -241,6 +243,7 @@ namespace Game.Tests {
 			World.Do("frames 90");
 			Ride.Place("Barrel", 5f);
 			World.StepUntil(() => Ride.State == eGameState.GameOver, 900, "game over");
+			Assert.Contains(World.Logged("Flurry"), l => l.Contains("GameOver"));
 		}
 
 		[Fact]

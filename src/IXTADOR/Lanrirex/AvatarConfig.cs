@@ -30,8 +30,8 @@ namespace IXTADOR.Lanrirex
         {
             get
             {
-                // locked reads the bool at unlockedKey, defaulting to true when missing, so it is
-                // true when the stored value is true despite the key name.
+                // locked reads the bool at unlockedKey, defaulting to true when missing or without
+                // a table, so it is true when the stored value is true despite the key name.
                 bool rtn = true;
 
                 if (dataVarLocked == null)
@@ -42,7 +42,10 @@ namespace IXTADOR.Lanrirex
                     }
                 }
 
-                rtn = dataVarLocked.Value;
+                if (dataVarLocked != null)
+                {
+                    rtn = dataVarLocked.Value;
+                }
 
                 return rtn;
             }
