@@ -225,7 +225,7 @@ namespace Game.Tests {
 			World.Launch();
 			Content.Avatars[1].dataTableRef = null;	// a rider whose lock is kept in no table
 			World.StepUntil(() => World.Find<MainMenu>() != null, 600, "main menu");
-			AvatarConfig rider = GameGlobals.Instance.avatars[0];
+			AvatarConfig rider = GameGlobals.Instance.avatars[0];	// the rider ridden: no helmet model, no ragdoll
 			rider.helmetPrefab = null;
 			rider.gameplayPrefab.transform.Find("Ragdoll").tag = "Untagged";
 			rider.vfxBoostPrefab = Engine.CreatePrefab("Sparks");	// an effect that follows nothing
