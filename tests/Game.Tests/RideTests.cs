@@ -136,13 +136,13 @@ namespace Game.Tests {
 			Assert.True(Ride.Globals.GetBool("boosting", true).Value);
 			Assert.Equal(1, Ride.Stat("counter_boosters_taken"));
 			// the button's boost lasts its 2.5 s, then the bike eases back
-			World.StepUntil(() => Ride.Speed < cruising * 1.05f, 300, "boost over");
+			World.StepUntil(() => Ride.Speed < Ride.Player.speed * 1.05f, 300, "boost over");
 
 			Ride.Place("SpeedUpPad", 5f);
 			World.StepUntil(() => Ride.Stat("counter_boosters_taken") == 2, 120, "speed pad");
 			World.Do("frames 45");
 			Assert.True(Ride.Speed > cruising * 1.4f, "speed pad " + Ride.Speed);
-			World.StepUntil(() => Ride.Speed < cruising * 1.05f, 300, "speed pad over");
+			World.StepUntil(() => Ride.Speed < Ride.Player.speed * 1.05f, 300, "speed pad over");
 
 			GameObject ramp = Ride.Place("Ramp", 5f);
 			World.StepUntil(() => Ride.Stat("counter_ramps_taken") == 1, 120, "ramp taken");
@@ -177,6 +177,17 @@ namespace Game.Tests {
 		}
 
 		[Fact]
+		public void APlaceholderWhoseSetIsEmptyLeavesTheTrackWithoutAPickup() {
+			Ride.Start(obstacles: false);
+			foreach (WeightedSelection.WeightedSet set in Ride.Tile("WeightedPickup").GetComponent<WeightedComponentSelector>().activeWhenFalse.weightSets)
+				set.collection = new WeightedSelection.WeightedObject[0];
+			GameObject placeholder = Ride.Place("WeightedPickup", 20f);
+			World.Do("frames 2");
+			Assert.False(placeholder.activeSelf);
+			Assert.Empty(World.Logged("Exception"));
+		}
+
+		[Fact]
 		public void AHelmetSavesOneHitAndTheNextCrashEndsTheRunWithItsDistanceSaved() {
 			Ride.Start(obstacles: false);
 			Ride.Globals.GetFloat("total_distance", true).Value = 100f;	// the earlier launches' total, as loaded
@@ -207,6 +218,32 @@ namespace Game.Tests {
 			// the total is added after the game-over save: the next save (the app sent away) keeps it
 			World.Do("pause");
 			Assert.Equal(100f + distance, PlayerPrefs.GetFloat("GameGlobalsTable.FLOAT.total_distance"));
+		}
+
+		[Fact]
+		public void RidersWithoutSomePartsStillBoostLoseTheHelmetAndEndTheRun() {
+			World.Launch();
+			Content.Avatars[1].dataTableRef = null;	// a rider whose lock is kept in no table
+			World.StepUntil(() => World.Find<MainMenu>() != null, 600, "main menu");
+			AvatarConfig rider = GameGlobals.Instance.avatars[0];	// the rider ridden: no helmet model, no ragdoll
+			rider.helmetPrefab = null;
+			rider.gameplayPrefab.transform.Find("Ragdoll").tag = "Untagged";
+			rider.vfxBoostPrefab = Engine.CreatePrefab("Sparks");	// an effect that follows nothing
+			Ride.Globals.GetBool("first_time_user_experience", true).Value = false;
+			CoreTests.ToGameplay();
+			GameGlobals.Instance.activeGameConfig.disableObstacles = true;
+			World.Do("click Ride", "frames 30", "key Space", "frames 30");
+			Assert.True(Ride.Globals.GetBool("boosting", true).Value);
+
+			Ride.Place("Helmet", 5f);
+			World.StepUntil(() => Ride.Int("protection") == 1, 120, "helmet on");
+			Ride.Place("Barrel", 5f);
+			World.StepUntil(() => Ride.Stat("counter_helmet_saves") == 1, 120, "helmet save");
+			Assert.Equal(0, Ride.Int("protection"));
+			World.Do("frames 90");
+			Ride.Place("Barrel", 5f);
+			World.StepUntil(() => Ride.State == eGameState.GameOver, 900, "game over");
+			Assert.Contains(World.Logged("Flurry"), l => l.Contains("GameOver"));
 		}
 
 		[Fact]

@@ -481,10 +481,6 @@ namespace IXTADOR.Lanrirex
 				{
 					tt.refTransform = artContainer;
 				}
-				else
-				{
-					tt.enabled = false;
-				}
 			}
 
 			return vfxGO;
@@ -675,6 +671,12 @@ namespace IXTADOR.Lanrirex
 						{
 							riderInst.transform.SetParent(rigidbodyTransform);
 							rigidbodyTransform.gameObject.SetActive(true);
+							// A rider without a ragdoll flies as the capsule, which the wipeout follows.
+							if (!hasRagdoll)
+							{
+								RagdollTransform = rigidbodyTransform;
+								RagdollTopRB = rigidbodyTransform.GetComponent<Rigidbody>();
+							}
 						}
 					}
 				}
@@ -972,10 +974,11 @@ namespace IXTADOR.Lanrirex
 			MeshRenderer mr = helmetWithRB.GetComponentInChildren<MeshRenderer>();
 			MeshFilter mf = helmetWithRB.GetComponentInChildren<MeshFilter>();
 
-			if (mr != null && mf != null)
+			// An avatar without a helmet prefab wears no attachment, and the thrown helmet keeps its own look.
+			if (mr != null && mf != null && riderAttachmentInst != null)
 			{
-				// The thrown helmet takes its mesh and material from the worn attachment. This
-				// needs riderAttachmentInst to exist with a renderer and a filter.
+				// The thrown helmet takes its mesh and material from the worn attachment, which
+				// needs a renderer and a filter.
 				MeshRenderer attMR = riderAttachmentInst.GetComponentInChildren<MeshRenderer>();
 				MeshFilter attMF = riderAttachmentInst.GetComponentInChildren<MeshFilter>();
 
@@ -1255,7 +1258,7 @@ namespace IXTADOR.Lanrirex
 		float boostFactor = 1f;
 		float boostTimer = 0f;
 		float timeToAdjustedSpeed;
-		float normalizedTimeToAdjustedSpeed;
+		float normalizedTimeToAdjustedSpeed = 1f;	// no adjustment under way: the speed follows its base
 		float tSpeedAdjustDelta;
 		int camType;
 
@@ -1406,9 +1409,9 @@ namespace IXTADOR.Lanrirex
 				dSpeed = 0;
 			}
 
-			// The speed field is left unchanged here, so basespeed is a fixed blend of speed and
-			// maxTargetSpeed rather than a value that builds up over time.
-			float basespeed = Mathf.Lerp(speed, GameGlobals.Instance.activeGameConfig.maxTargetSpeed, dSpeed);
+			// Each step moves speed a little toward maxTargetSpeed, so it builds up over time.
+			speed = Mathf.Lerp(speed, GameGlobals.Instance.activeGameConfig.maxTargetSpeed, dSpeed);
+			float basespeed = speed;
 			float boostedSpeed = basespeed * boostFactor;
 
 			// normalizedTimeToAdjustedSpeed only grows until SetSpeedAdjustDuration sets it back
