@@ -477,9 +477,13 @@ namespace IXTADOR.Lanrirex
 				vfxGO = GameObject.Instantiate(vfxPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 
 				TrackTransform tt = vfxGO.GetComponent<TrackTransform>();
-				if (tt != null)
+				if (tt != null && artContainer != null)
 				{
 					tt.refTransform = artContainer;
+				}
+				else if (tt != null)
+				{
+					tt.enabled = false;
 				}
 			}
 
