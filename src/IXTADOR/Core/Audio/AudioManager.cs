@@ -18,7 +18,7 @@ namespace IXTADOR.Core.Audio
 		/// </summary>
 		public class EBAudioSource
 		{
-			public AudioSource sealedIsStupid;
+			public AudioSource source;
 			public float initialVolume;
 		};
 
@@ -147,7 +147,7 @@ namespace IXTADOR.Core.Audio
 			for( int i = 0; i < audioOneShot.Length; i++ )
 			{
 				audioOneShot[i] = new EBAudioSource();
-				audioOneShot[i].sealedIsStupid = gameObject.AddComponent<AudioSource>();
+				audioOneShot[i].source = gameObject.AddComponent<AudioSource>();
 			}
 
 			// Looped effects and music each get only two channels. A third looped effect returns
@@ -156,14 +156,14 @@ namespace IXTADOR.Core.Audio
 			for( int i = 0; i < audioLoops.Length; i++ )
 			{
 				audioLoops[i] = new EBAudioSource();
-				audioLoops[i].sealedIsStupid = gameObject.AddComponent<AudioSource>();
+				audioLoops[i].source = gameObject.AddComponent<AudioSource>();
 			}
 
 			musicLoops = new EBAudioSource[ 2 ];
 			for( int i = 0; i < musicLoops.Length; i++ )
 			{
 				musicLoops[i] = new EBAudioSource();
-				musicLoops[i].sealedIsStupid = gameObject.AddComponent<AudioSource>();
+				musicLoops[i].source = gameObject.AddComponent<AudioSource>();
 			}
 		}
 
@@ -201,7 +201,7 @@ namespace IXTADOR.Core.Audio
 				if( musicLoops[i] == null )
 					continue;
 
-				musicLoops[i].sealedIsStupid.volume = musicLoops[i].initialVolume * vol.Value;
+				musicLoops[i].source.volume = musicLoops[i].initialVolume * vol.Value;
 
 				// Volume changes re-run the mute check, so a muted track stays paused after its
 				// volume is set.
@@ -219,12 +219,12 @@ namespace IXTADOR.Core.Audio
 
 				if( mute.Value )
 				{
-					musicLoops[i].sealedIsStupid.Pause();
+					musicLoops[i].source.Pause();
 				}
 				else
 				{
-					musicLoops[i].sealedIsStupid.UnPause();
-					musicLoops[i].sealedIsStupid.volume = musicLoops[i].initialVolume * musicVolume.Value;
+					musicLoops[i].source.UnPause();
+					musicLoops[i].source.volume = musicLoops[i].initialVolume * musicVolume.Value;
 				}
 			}
 
@@ -234,10 +234,10 @@ namespace IXTADOR.Core.Audio
 		{
 			for( int i = 0; i < audioLoops.Length; i++ )
 			{
-				if( audioLoops[i] == null && audioLoops[i].sealedIsStupid != null )
+				if( audioLoops[i] == null && audioLoops[i].source != null )
 					continue;
 				
-				audioLoops[i].sealedIsStupid.volume = audioLoops[i].initialVolume * vol.Value;
+				audioLoops[i].source.volume = audioLoops[i].initialVolume * vol.Value;
 
 				Handler_OnSfxMuteStatusChanged(sfxMuted);
 			}
@@ -248,16 +248,16 @@ namespace IXTADOR.Core.Audio
 		{
 			for( int i = 0; i < audioLoops.Length; i++ )
 			{
-				if( audioLoops[i] == null && audioLoops[i].sealedIsStupid != null )
+				if( audioLoops[i] == null && audioLoops[i].source != null )
 					continue;
 				
 				if( mute.Value )
 				{
-					audioLoops[i].sealedIsStupid.Pause();
+					audioLoops[i].source.Pause();
 				}
 				else
 				{
-					audioLoops[i].sealedIsStupid.UnPause();
+					audioLoops[i].source.UnPause();
 				}
 			}
 		}
@@ -347,14 +347,14 @@ namespace IXTADOR.Core.Audio
 					}
 				}
 				
-				loopSrc.sealedIsStupid.clip = ac;
+				loopSrc.source.clip = ac;
 				loopSrc.initialVolume = ae.volume;
-				loopSrc.sealedIsStupid.volume = loopSrc.initialVolume * sfxVolume.Value;
-				loopSrc.sealedIsStupid.pitch = ae.pitch;
-				loopSrc.sealedIsStupid.loop = ae.loops;
-				loopSrc.sealedIsStupid.Play();
+				loopSrc.source.volume = loopSrc.initialVolume * sfxVolume.Value;
+				loopSrc.source.pitch = ae.pitch;
+				loopSrc.source.loop = ae.loops;
+				loopSrc.source.Play();
 				
-				return loopSrc.sealedIsStupid;
+				return loopSrc.source;
 			}
 			
 			return null;
@@ -379,7 +379,7 @@ namespace IXTADOR.Core.Audio
 					}
 					else
 					{
-						musicLoops[0].sealedIsStupid.volume = FadeTo;
+						musicLoops[0].source.volume = FadeTo;
 					}
 				}
 			}
@@ -403,7 +403,7 @@ namespace IXTADOR.Core.Audio
 		{
 			if( musicLoops[0] != null )
 			{
-				float currVol = musicLoops[0].sealedIsStupid.volume;
+				float currVol = musicLoops[0].source.volume;
 				if( fadeTo > currVol  )
 				{
 					FadeDirection = (fadeTo - currVol);
@@ -415,33 +415,33 @@ namespace IXTADOR.Core.Audio
 			}
 
 			FadeDuration = duration;
-			FadeTo = (float)fadeTo;
-			FadeTime = (float)fadeTime;
+			FadeTo = fadeTo;
+			FadeTime = fadeTime;
 			MusicIsDuckingForTime = duck;
 		}
 
 		public void AdjustMusicVolume( float frameTime )
 		{
-			if( musicLoops[0] != null && musicLoops[0].sealedIsStupid.isPlaying )
+			if( musicLoops[0] != null && musicLoops[0].source.isPlaying )
 			{
 				// Per-frame step is FadeDirection*dt/FadeTime. For example, a span of 0.5 with
 				// FadeTime 0.1 at 60 fps moves about 0.083 per frame.
 				float fromInc = (frameTime * FadeDirection)/FadeTime;
 				
-				musicLoops[0].sealedIsStupid.volume += fromInc;
+				musicLoops[0].source.volume += fromInc;
 
 				if( FadeDirection > 0 )
 				{
-					if( musicLoops[0].sealedIsStupid.volume > FadeTo )
+					if( musicLoops[0].source.volume > FadeTo )
 					{
-						musicLoops[0].sealedIsStupid.volume = FadeTo;
+						musicLoops[0].source.volume = FadeTo;
 					}
 				}
 				else if( FadeDirection < 0 )
 				{
-					if( musicLoops[0].sealedIsStupid.volume < FadeTo )
+					if( musicLoops[0].source.volume < FadeTo )
 					{
-						musicLoops[0].sealedIsStupid.volume = FadeTo;
+						musicLoops[0].source.volume = FadeTo;
 					}
 				}
 			}
@@ -451,9 +451,9 @@ namespace IXTADOR.Core.Audio
 		{
 			for( int i = 0; i < musicLoops.Length; i++ )
 			{
-				if( musicLoops[i] != null && musicLoops[i].sealedIsStupid.isPlaying )
+				if( musicLoops[i] != null && musicLoops[i].source.isPlaying )
 				{
-					musicLoops[i].sealedIsStupid.Stop();
+					musicLoops[i].source.Stop();
 				}
 			}
 		}
@@ -488,17 +488,17 @@ namespace IXTADOR.Core.Audio
 					MusicLoopCoroutine = StartCoroutine( ChainedAudioEvent( ac, ae.linkedEvent ) );
 				}
 
-				musicLoops[0].sealedIsStupid.clip = ac;
-				musicLoops[0].sealedIsStupid.pitch = ae.pitch;
+				musicLoops[0].source.clip = ac;
+				musicLoops[0].source.pitch = ae.pitch;
 				musicLoops[0].initialVolume = ae.volume;
-				musicLoops[0].sealedIsStupid.volume = musicLoops[0].initialVolume * musicVolume.Value;
-				musicLoops[0].sealedIsStupid.loop = ae.loops;
-				musicLoops[0].sealedIsStupid.Play();
+				musicLoops[0].source.volume = musicLoops[0].initialVolume * musicVolume.Value;
+				musicLoops[0].source.loop = ae.loops;
+				musicLoops[0].source.Play();
 
 				// Music mute here zeroes volume instead of pausing, unlike the mute handler.
 				if( musicMuted.Value )
 				{
-					musicLoops[0].sealedIsStupid.volume = 0f;
+					musicLoops[0].source.volume = 0f;
 				}
 
 				// Clears any fade in progress so the new track keeps its set volume.
@@ -533,7 +533,7 @@ namespace IXTADOR.Core.Audio
 		{
 			for( int i = 0; i < audioLoops.Length; i++ )
 			{
-				if( audioLoops[i].sealedIsStupid.isPlaying )
+				if( audioLoops[i].source.isPlaying )
 					continue;
 				
 				return audioLoops[i];
@@ -546,7 +546,7 @@ namespace IXTADOR.Core.Audio
 		{
 			for( int i = 0; i < audioOneShot.Length; i++ )
 			{
-				if( audioOneShot[i].sealedIsStupid.isPlaying )
+				if( audioOneShot[i].source.isPlaying )
 					continue;
 
 				return audioOneShot[i];
@@ -560,8 +560,8 @@ namespace IXTADOR.Core.Audio
 			if( sfxMuted.Value )
 				return;
 
-			EBAudioSource loopSrc = GetFreeAudioChannel();
-			if( loopSrc == null )
+			EBAudioSource oneShotSrc = GetFreeAudioChannel();
+			if( oneShotSrc == null )
 				return;
 
 			AudioInst aInst = null;
@@ -626,14 +626,14 @@ namespace IXTADOR.Core.Audio
 					}
 				}
 
-				loopSrc.sealedIsStupid.clip = ac;
-				loopSrc.initialVolume = ae.volume;
-				loopSrc.sealedIsStupid.volume = loopSrc.initialVolume * sfxVolume.Value;
-				loopSrc.sealedIsStupid.pitch = ae.pitch;
+				oneShotSrc.source.clip = ac;
+				oneShotSrc.initialVolume = ae.volume;
+				oneShotSrc.source.volume = oneShotSrc.initialVolume * sfxVolume.Value;
+				oneShotSrc.source.pitch = ae.pitch;
 				// One-shots never loop even if the event says so, so the channel frees itself when
 				// the clip ends.
-				loopSrc.sealedIsStupid.loop = false;
-				loopSrc.sealedIsStupid.Play();
+				oneShotSrc.source.loop = false;
+				oneShotSrc.source.Play();
 			}
 		}
 	}
