@@ -31,12 +31,12 @@ namespace Game.Tests {
 			Bracket bracket = Deal(Bracket.eDecodeType.Random, 0f, (0f, none), (10f, a), (30f, b), (60f, c));
 			Random.InitState(5);
 			var counts = new Dictionary<TrackPreset, int> { [none] = 0, [a] = 0, [b] = 0, [c] = 0 };
-			for (int i = 0; i < 4000; i++) counts[bracket.WeightedBucketIndex()]++;
+			for (int i = 0; i < 4000; i++) counts[bracket.WeightedPreset()]++;
 			Assert.Equal(0, counts[none]);
 			Assert.InRange(counts[a], 300, 500);
 			Assert.InRange(counts[b], 1050, 1350);
 			Assert.InRange(counts[c], 2250, 2550);
-			Assert.Null(Deal(Bracket.eDecodeType.Random, 0f).WeightedBucketIndex());
+			Assert.Null(Deal(Bracket.eDecodeType.Random, 0f).WeightedPreset());
 		}
 
 		[Fact]

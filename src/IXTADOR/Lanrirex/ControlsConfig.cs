@@ -66,8 +66,7 @@ namespace IXTADOR.Lanrirex
         /// </summary>
         public ControlsConfig Copy( )
         {
-            ControlsConfig rtn = Instantiate(Resources.Load(name)) as ControlsConfig;
-            return rtn;
+            return Instantiate(Resources.Load(name)) as ControlsConfig;
         }
 
         public void ToggleSwipeSupport()

@@ -46,9 +46,8 @@ namespace IXTADOR.Lanrirex
             {
                 // 60/3600 is 1/60, so the stored metres per second become metres per frame at 60
                 // frames per second. For example, 30 m/s gives 0.5.
-                float is2018Math = 60.0f / 3600.0f;
-                float scaleMetresSeconds = metresPerSecStart * is2018Math;
-                return scaleMetresSeconds;
+                float secondsPerFrame = 60.0f / 3600.0f;
+                return metresPerSecStart * secondsPerFrame;
             }
         }
 
@@ -57,9 +56,8 @@ namespace IXTADOR.Lanrirex
         {
             get
             {
-                float is2018Math = 60.0f / 3600.0f;
-                float scaleMetresSeconds = metresPerSecMin * is2018Math;
-                return scaleMetresSeconds;
+                float secondsPerFrame = 60.0f / 3600.0f;
+                return metresPerSecMin * secondsPerFrame;
             }
         }
 
@@ -68,9 +66,8 @@ namespace IXTADOR.Lanrirex
         {
             get
             {
-                float is2018Math = 60.0f / 3600.0f;
-                float scaleMetresSeconds = metresPerSecMax * is2018Math;
-                return scaleMetresSeconds;
+                float secondsPerFrame = 60.0f / 3600.0f;
+                return metresPerSecMax * secondsPerFrame;
             }
         }
 
@@ -129,8 +126,7 @@ namespace IXTADOR.Lanrirex
 
         public GameConfig Copy()
         {
-            GameConfig rtn = Instantiate(Resources.Load(name)) as GameConfig;
-            return rtn;
+            return Instantiate(Resources.Load(name)) as GameConfig;
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace IXTADOR.Lanrirex
             /// 60, a draw of 35 gives 35 - 10 = 25, which is ≤ 30, so the second preset wins.
             /// Returns null only if nothing matches, for example when the array is empty.
             /// </summary>
-            public TrackPreset WeightedBucketIndex()
+            public TrackPreset WeightedPreset()
             {
                 float hatWeight = 0.0f;
 
@@ -38,16 +38,16 @@ namespace IXTADOR.Lanrirex
                 {
                     hatWeight += weightedSegments[i].weight;
                 }
-                float shaltIt = Random.Range(0.0f, hatWeight);
+                float draw = Random.Range(0.0f, hatWeight);
                 for (int i = 0; i < weightedSegments.Length; i++)
                 {
                     WeightedSegment wv = weightedSegments[i];
 
-                    if (shaltIt <= wv.weight)
+                    if (draw <= wv.weight)
                     {
                         return wv.segments;
                     }
-                    shaltIt -= wv.weight;
+                    draw -= wv.weight;
                 }
 
                 return null;
@@ -115,7 +115,7 @@ namespace IXTADOR.Lanrirex
             
             // The preset is redrawn on every call, so in a Serial bracket serialIndex walks
             // through the segments of whichever preset is drawn each time.
-            TrackPreset randomSegment = bracket.WeightedBucketIndex();
+            TrackPreset randomPreset = bracket.WeightedPreset();
 
             int randomTrackIndex = 0;
             if ( bracket.decodeType == Bracket.eDecodeType.Serial )
@@ -123,7 +123,7 @@ namespace IXTADOR.Lanrirex
                 randomTrackIndex = serialIndex;
                 // Serial brackets advance once the index passes the preset's segment count. For
                 // the last bracket the index only wraps to 0.
-                if (randomTrackIndex >= randomSegment.trackSegments.Length)
+                if (randomTrackIndex >= randomPreset.trackSegments.Length)
                 {
                     serialIndex = 1;    // index 0 is returned now
                     randomTrackIndex = 0;
@@ -132,21 +132,21 @@ namespace IXTADOR.Lanrirex
                         trackTime = 0.0f;  // new track time
                         bracketIndex++;
                         bracket = trackBrackets[bracketIndex];
-                        randomSegment = bracket.WeightedBucketIndex();
+                        randomPreset = bracket.WeightedPreset();
                     }
                 } else {
                     serialIndex++;
                 }
             }
             if (bracket.decodeType == Bracket.eDecodeType.Random )
-                randomTrackIndex = Random.Range(0, randomSegment.trackSegments.Length);
+                randomTrackIndex = Random.Range(0, randomPreset.trackSegments.Length);
 
             TrackSegment trackSegment = null;
             // This check covers a switch into a Serial bracket that returns index 0 for an empty
             // preset.
-            if (randomTrackIndex < randomSegment.trackSegments.Length)
+            if (randomTrackIndex < randomPreset.trackSegments.Length)
             {
-                trackSegment = randomSegment.trackSegments[randomTrackIndex];
+                trackSegment = randomPreset.trackSegments[randomTrackIndex];
             }
             else
             {
