@@ -59,8 +59,7 @@ public class EBCloudData
             XmlSerializer serializer = new XmlSerializer(typeof(EBCloudData));
             // XmlException covers malformed text; InvalidOperationException is what XmlSerializer
             // throws when the XML does not match this type. Either way the caller gets null.
-            EBCloudData ebdata = (EBCloudData)serializer.Deserialize(XmlReader.Create(new StringReader(data), CreateReaderSettings()));
-            return ebdata;
+            return (EBCloudData)serializer.Deserialize(XmlReader.Create(new StringReader(data), CreateReaderSettings()));
         }
         catch (System.Xml.XmlException e)
         {
@@ -81,8 +80,7 @@ public class EBCloudData
         try
         {
             XmlSerializer serializer = new XmlSerializer(typeof(EBCloudData));
-            EBCloudData ebdata = (EBCloudData)serializer.Deserialize(XmlReader.Create(new MemoryStream(arr), CreateReaderSettings()));
-            return ebdata;
+            return (EBCloudData)serializer.Deserialize(XmlReader.Create(new MemoryStream(arr), CreateReaderSettings()));
         }
         catch (System.Xml.XmlException e)
         {

@@ -34,8 +34,7 @@ public class EBCustomerSupportHelper : MULCustomerSupportHelper
 
         body.Append("Unlocked Characters: " + String.Join(", ", unlockedCharNames) + "\n");
 
-        var cloudSaveEnabled = false;
-        cloudSaveEnabled = PlayerPrefsUtil.GetBool("EB_CloudSaveEnabled");
+        var cloudSaveEnabled = PlayerPrefsUtil.GetBool("EB_CloudSaveEnabled");
 
         // Volumes are cast to decimal before rounding, so the report prints two places without
         // float noise, for example 0.8 rather than 0.800000011.

@@ -100,12 +100,9 @@ namespace IXTADOR.Core
 		public void Load()
 		{
 			// GET HOW MUCH TIME HAS PASSED SINCE LAST UPDATE
-			long tempOldDateTime = 0;
-
 			if( PlayerPrefs.HasKey(SESSION_END_TIME) )
 			{
-				tempOldDateTime = System.Convert.ToInt64( PlayerPrefs.GetString( SESSION_END_TIME ) );
-				oldDateTime = System.DateTime.FromBinary( tempOldDateTime );
+				oldDateTime = System.DateTime.FromBinary( System.Convert.ToInt64( PlayerPrefs.GetString( SESSION_END_TIME ) ) );
 				currentDateTime = System.DateTime.Now;
 			}
 			else
@@ -123,9 +120,7 @@ namespace IXTADOR.Core
 				if( dataTables[i] == null )
 					continue;
 				
-				DataTable table = dataTables[i];
-				
-				table.Load();
+				dataTables[i].Load();
 			}
 
 			CooldownTimers ct = GetComponent<CooldownTimers>();
@@ -142,14 +137,11 @@ namespace IXTADOR.Core
 				if( dataTables[i] == null )
 					continue;
 
-				DataTable table = dataTables[i];
-
-				table.Save();
+				dataTables[i].Save();
 			}
 
 			//update last save time
-			long temp = System.DateTime.Now.ToBinary();
-			PlayerPrefs.SetString (SESSION_END_TIME, temp.ToString ());
+			PlayerPrefs.SetString (SESSION_END_TIME, System.DateTime.Now.ToBinary().ToString ());
 
 			//store
 			PlayerPrefs.Save ();
@@ -162,7 +154,7 @@ namespace IXTADOR.Core
 				if( dataTables[i] == null )
 					continue;
 				
-				if( (dataTables[i]).name != tgtId )
+				if( dataTables[i].name != tgtId )
 					continue;
 				
 				return dataTables[i];

@@ -135,7 +135,7 @@ namespace IXTADOR.Core
 
         public List<AvatarConfig> GetLockedAvatars()
         {
-            List<AvatarConfig> actorIndexes = new List<AvatarConfig>();
+            List<AvatarConfig> lockedAvatars = new List<AvatarConfig>();
 
             // This list is built from isSelectableForPlay, while GetUnlockedCharacters and
             // GetCharactersUnlockedCount test the locked flag. The two lists need not be
@@ -147,10 +147,10 @@ namespace IXTADOR.Core
                     continue;
                 }
                 
-                actorIndexes.Add (config);
+                lockedAvatars.Add (config);
             }
 
-            return actorIndexes;
+            return lockedAvatars;
         }
 
      
@@ -214,7 +214,7 @@ namespace IXTADOR.Core
                 m_Distance = value;
                 // The field and the table entry are written together, but the getter returns only
                 // the field.
-                DataVar<float> distanceData = (GameGlobalTable.GetFloat("distance", true));
+                DataVar<float> distanceData = GameGlobalTable.GetFloat("distance", true);
                 distanceData.Value = m_Distance;
             }
         }
@@ -225,7 +225,7 @@ namespace IXTADOR.Core
             set
             {
                 m_totalDistance = value;
-                DataVar<float> distanceData = (GameGlobalTable.GetFloat("total_distance", true));
+                DataVar<float> distanceData = GameGlobalTable.GetFloat("total_distance", true);
                 distanceData.Value = m_totalDistance;
             }
         }
@@ -456,7 +456,7 @@ namespace IXTADOR.Core
         public static void PlayEngineSound(bool play)
         {
              // This does nothing when no PlayerControl is in the loaded scenes.
-             PlayerControl pc = (PlayerControl) Object.FindObjectOfType<PlayerControl>();
+             PlayerControl pc = Object.FindObjectOfType<PlayerControl>();
              if (pc != null) {
                     pc.PlayEngine(play);
              }

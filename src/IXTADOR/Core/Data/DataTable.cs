@@ -224,9 +224,7 @@ namespace IXTADOR.Core.Data
 					
 					if( PlayerPrefs.HasKey(tKey) )
 					{
-						int tempVal = PlayerPrefs.GetInt(tKey);
-						
-						i.Set(tempVal);
+						i.Set(PlayerPrefs.GetInt(tKey));
 					}
 				}
 			}
@@ -242,9 +240,7 @@ namespace IXTADOR.Core.Data
 					
 					if( PlayerPrefs.HasKey(tKey) )
 					{
-						float tempVal = PlayerPrefs.GetFloat(tKey);
-						
-						i.Set(tempVal);
+						i.Set(PlayerPrefs.GetFloat(tKey));
 					}
 				}
 			}
@@ -260,9 +256,7 @@ namespace IXTADOR.Core.Data
 
 					if( PlayerPrefs.HasKey(tKey) )
 					{
-						string tempVal = PlayerPrefs.GetString(tKey);
-						
-						i.Set(tempVal);
+						i.Set(PlayerPrefs.GetString(tKey));
 					}
 				}
 			}
@@ -307,9 +301,8 @@ namespace IXTADOR.Core.Data
 						continue;
 
 					string tKey = MakeKey(i);
-					int saveValue = i.Value ? 1 : 0;
 					
-					PlayerPrefs.SetInt(tKey, saveValue);
+					PlayerPrefs.SetInt(tKey, i.Value ? 1 : 0);
 				}
 			}
 			
@@ -321,9 +314,8 @@ namespace IXTADOR.Core.Data
 						continue;
 
 					string tKey = MakeKey(i);
-					int tempVal = i.Value;
 
-					PlayerPrefs.SetInt(tKey, tempVal);
+					PlayerPrefs.SetInt(tKey, i.Value);
 				}
 			}
 			
@@ -335,9 +327,8 @@ namespace IXTADOR.Core.Data
 						continue;
 					
 					string tKey = MakeKey(i);
-					float tempVal = i.Value;
 
-					PlayerPrefs.SetFloat(tKey, tempVal);
+					PlayerPrefs.SetFloat(tKey, i.Value);
 				}
 			}
 			
@@ -349,9 +340,8 @@ namespace IXTADOR.Core.Data
 						continue;
 					
 					string tKey = MakeKey(i);
-					string tempVal = i.Value;
 					
-					PlayerPrefs.SetString(tKey,tempVal);
+					PlayerPrefs.SetString(tKey,i.Value);
 				}
 			}
 		}

@@ -58,7 +58,7 @@ namespace IXTADOR.Core.Game {
         /// </summary>
         private DataTable GetDataTableFromTableIndex(int index)
         {
-            return (availableQuests[index % availableQuests.Length] as DataTable);
+            return availableQuests[index % availableQuests.Length];
         }
 
         public static QuestManager Instance
