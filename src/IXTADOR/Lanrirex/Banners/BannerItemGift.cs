@@ -190,11 +190,10 @@ namespace IXTADOR.Lanrirex.Banners
                 }
 
                 coins.Value += randomValue;
-                int total_coins = GameGlobals.Instance.GameGlobalTable.GetInt("coins", true).Value;
 
                 // The timer still holds the cooldown that just ended, so this tests the new one;
                 // 3,600,000 ms (one hour) or more counts as long.
-                bool wasLongCooldown = (int)(num_seconds_cooldown / 1000) > 3599;
+                bool wasLongCooldown = num_seconds_cooldown / 1000 > 3599;
 
                 MenuManager.Instance.AwardUserCoinsWithAnimation(wasLongCooldown ?
                     new Action(EBExternalGameServices.Instance.NotificationsManager.RequestNotificationsPermission) : null

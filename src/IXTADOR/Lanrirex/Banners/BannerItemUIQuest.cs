@@ -166,11 +166,9 @@ namespace IXTADOR.Lanrirex.Banners
 
 				GameGlobals.Instance.GameGlobalTable.GetInt("coinget_anim_coins", true).Value = rand_val;
 
-				var total_coins = GameGlobals.Instance.GameGlobalTable.GetInt("coins", true).Value;
-
 				// The timer is set after the quest moves on, so this tests the next quest's cooldown.
 				DataTable nextQuest = QuestManager.Instance.availableQuests[(QuestManager.Instance.questIndex + 1) % QuestManager.Instance.availableQuests.Length];
-				bool wasLongCooldown = (int)(GetCooldownTimerFromDataTable(nextQuest, 0, 1)/1000) > 3599;
+				bool wasLongCooldown = GetCooldownTimerFromDataTable(nextQuest, 0, 1)/1000 > 3599;
 
 				MenuManager.Instance.AwardUserCoinsWithAnimation(wasLongCooldown ?
 						new System.Action(EBExternalGameServices.Instance.NotificationsManager.RequestNotificationsPermission) : null

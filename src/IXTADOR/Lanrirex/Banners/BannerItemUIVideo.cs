@@ -118,10 +118,10 @@ namespace IXTADOR.Lanrirex.Banners
             Lanrirex.Menus.MenuManager.Instance.UnmuteGameAudio();
 
 						// If the session time on IVA is too short, show error
-            float wholeSecondsOfSession = (float)(DateTime.Now - startTime).TotalSeconds;
+            float secondsOfSession = (float)(DateTime.Now - startTime).TotalSeconds;
             // A session under 5 seconds is treated as a failed view and gets the apology; no coins
             // are granted on this path.
-            if (wholeSecondsOfSession < 5)
+            if (secondsOfSession < 5)
             {
               showErrorPopup();
             }

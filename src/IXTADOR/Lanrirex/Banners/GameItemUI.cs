@@ -187,9 +187,7 @@ namespace IXTADOR.Lanrirex.Banners
 			}
 
 			// Example: 0 hours and 3 minutes gives a three-minute cooldown in milliseconds.
-			int cooldownTime = Core.Tools.HoursMinutesToMiliseconds(hours, mins);
-
-			return cooldownTime;
+			return Core.Tools.HoursMinutesToMiliseconds(hours, mins);
 		}
 
 		#endregion
