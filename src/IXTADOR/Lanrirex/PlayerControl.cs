@@ -528,18 +528,18 @@ namespace IXTADOR.Lanrirex
 
 		void StartImpactObstacleVfx()
 		{
-			GameObject gameObject;
+			GameObject impactVfx;
 			if (avatarSel.vfxImpactObstaclePrefab != null)
 			{
-				gameObject = CFX_SpawnSystem.GetNextObject(avatarSel.vfxImpactObstaclePrefab, true);
+				impactVfx = CFX_SpawnSystem.GetNextObject(avatarSel.vfxImpactObstaclePrefab, true);
 			}
 			else
 			{
-				gameObject = CFX_SpawnSystem.GetNextObject(impactVfxPrefab, true);
+				impactVfx = CFX_SpawnSystem.GetNextObject(impactVfxPrefab, true);
 			}
-			gameObject.transform.parent = ridingParent.transform;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localRotation = Quaternion.identity;
+			impactVfx.transform.parent = ridingParent.transform;
+			impactVfx.transform.localPosition = Vector3.zero;
+			impactVfx.transform.localRotation = Quaternion.identity;
 		}
 
 		void CreateRider(int riderId)
@@ -695,32 +695,32 @@ namespace IXTADOR.Lanrirex
 			{
 				CameraVFX = new Dictionary<string, BaseEffect>();
 
-				BaseEffect vfx = (BaseEffect) Camera.main.GetComponent<AnalogTV>();
+				BaseEffect vfx = Camera.main.GetComponent<AnalogTV>();
 				if( vfx != null )
 				{
 				    CameraVFX.Add("ID_AVATAR_08", vfx); // AnalogTV
 				}				
-				vfx = (BaseEffect) Camera.main.GetComponent<Pixelate>();
+				vfx = Camera.main.GetComponent<Pixelate>();
 				if( vfx != null )
 				{
 				    CameraVFX.Add("ID_AVATAR_06", vfx); // Pixelate
 				}				
-				vfx = (BaseEffect) Camera.main.GetComponent<Blend>();
+				vfx = Camera.main.GetComponent<Blend>();
 				if( vfx != null )
 				{
 				    CameraVFX.Add("ID_AVATAR_04", vfx); // Blend
 				}				
-				vfx = (BaseEffect) Camera.main.GetComponent<Convolution3x3>();
+				vfx = Camera.main.GetComponent<Convolution3x3>();
 				if( vfx != null )
 				{
 				    CameraVFX.Add("ID_AVATAR_17", vfx); // Convolution3x3
 				}				
-				vfx = (BaseEffect) Camera.main.GetComponent<ComicBook>();
+				vfx = Camera.main.GetComponent<ComicBook>();
 				if( vfx != null )
 				{
 				    CameraVFX.Add("ID_AVATAR_02", vfx); // ComicBook
 				}				
-				vfx = (BaseEffect) Camera.main.GetComponent<Wiggle>();
+				vfx = Camera.main.GetComponent<Wiggle>();
 				if( vfx != null )
 				{
 				    CameraVFX.Add("ID_AVATAR_10", vfx); // Wiggle
@@ -731,7 +731,7 @@ namespace IXTADOR.Lanrirex
 			{
 				CameraVFX2 = new Dictionary<string, LookupFilter3D>();
 
-				LookupFilter3D vfx2 = (LookupFilter3D) Camera.main.GetComponent<LoFiPalette>();
+				LookupFilter3D vfx2 = Camera.main.GetComponent<LoFiPalette>();
 				if( vfx2 != null )
 				{
 				    CameraVFX2.Add("ID_AVATAR_12", vfx2); // LoFiPalette
@@ -914,7 +914,7 @@ namespace IXTADOR.Lanrirex
 		{
 			// The delay is one randomly chosen entry from snapshotTimes. A 0 entry still waits for
 			// the next frame.
-			yield return new WaitForSeconds((float) RandomUtil.RandomItem<float>(snapshotTimes));
+			yield return new WaitForSeconds(RandomUtil.RandomItem<float>(snapshotTimes));
 
 			if (polaroids.Length > 0)
 			{
@@ -1188,7 +1188,7 @@ namespace IXTADOR.Lanrirex
 			}
 
 			// Adjust the fixed timestep to conform to timescale
-			Time.fixedDeltaTime = Time.timeScale * original_time_stamp;
+			Time.fixedDeltaTime = Time.timeScale * original_time_step;
 
 			// Completely Done - drop back
 			if (wipeoutTimer > wipeoutMaxDuration)
@@ -1197,7 +1197,7 @@ namespace IXTADOR.Lanrirex
 
 				// Set timestep back to defaults
 				Time.timeScale = 1f;
-				Time.fixedDeltaTime = original_time_stamp;
+				Time.fixedDeltaTime = original_time_step;
 				playerCamera.StopCrashCam();
 			}
 		}
@@ -1243,20 +1243,20 @@ namespace IXTADOR.Lanrirex
 
 		string SubState_SpeedControl
 		{
-			get { return m_State01; }
-			set { m_State01 = value; }
+			get { return m_SpeedControlState; }
+			set { m_SpeedControlState = value; }
 		}
 
 		string SubState_Vertical
 		{
-			get { return m_State02; }
-			set { m_State02 = value; }
+			get { return m_VerticalState; }
+			set { m_VerticalState = value; }
 		}
 
-		float original_time_stamp;
+		float original_time_step;
 
-		string m_State01;
-		string m_State02;
+		string m_SpeedControlState;
+		string m_VerticalState;
 		bool boostActive = false;
 		float boostMaxDuration = 2f;
 		float boostFactor = 1f;
@@ -1276,8 +1276,7 @@ namespace IXTADOR.Lanrirex
 
 		void BoosterEngaged(Pickup pPickup)
 		{
-			DataTable boostData = pPickup.data;
-			ApplyBoostData(boostData);
+			ApplyBoostData(pPickup.data);
 		}
 
 		private void ApplyBoostData(DataTable pData)
@@ -1538,7 +1537,7 @@ namespace IXTADOR.Lanrirex
 		{
 			ProcessGroundState();
 
-			playerInput.VirtualButtonTest((Vector2) Input.mousePosition);
+			playerInput.VirtualButtonTest(Input.mousePosition);
 
 			string mappedAction = MapButtonInputToAction();
 			
@@ -2037,9 +2036,7 @@ namespace IXTADOR.Lanrirex
 		{
 			if (skidVfxPrefab != null)
 			{
-				GameObject next = null;
-
-				next = PoolManager.Instance.Get(skidVfxPrefab);
+				GameObject next = PoolManager.Instance.Get(skidVfxPrefab);
 
 				if (next != null)
 				{
@@ -2426,7 +2423,7 @@ namespace IXTADOR.Lanrirex
 
 			// The fixed step is captured at crash time, before WipedOut first scales it, so the
 			// restore above returns to this value.
-			original_time_stamp = Time.fixedDeltaTime;
+			original_time_step = Time.fixedDeltaTime;
 		}
 
 		void GetCamType() {
@@ -2461,9 +2458,8 @@ namespace IXTADOR.Lanrirex
 
 			if (pTrigger != null)
 			{
-				bool bEval = false;
 				// Pickups are tried before obstacles. A trigger that is neither does nothing.
-				bEval = ProcessAsPickup(pTrigger);
+				bool bEval = ProcessAsPickup(pTrigger);
 
 				if (bEval == false)
 				{
@@ -2472,8 +2468,8 @@ namespace IXTADOR.Lanrirex
 			}
 			else
 			{
-				ChaseController bullet = other.gameObject.GetComponent<ChaseController>();
-				if (bullet != null)
+				ChaseController chaser = other.gameObject.GetComponent<ChaseController>();
+				if (chaser != null)
 				{
 					WipeoutBegin();
 				}
