@@ -42,13 +42,13 @@ public class RagdollTester : MonoBehaviour {
 
     void ClearForces()
     {
-        Rigidbody[] player = playerDynamic.GetComponentsInChildren<Rigidbody>();
+        Rigidbody[] bodies = playerDynamic.GetComponentsInChildren<Rigidbody>();
 
-        for ( int i=0;i<player.Length; ++i)
+        for ( int i=0;i<bodies.Length; ++i)
         {
-            player[i].gameObject.transform.localPosition = Vector3.zero; 
-            player[i].velocity = Vector3.zero;
-            player[i].angularVelocity = Vector3.zero;
+            bodies[i].gameObject.transform.localPosition = Vector3.zero; 
+            bodies[i].velocity = Vector3.zero;
+            bodies[i].angularVelocity = Vector3.zero;
         }
     }
 

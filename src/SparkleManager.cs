@@ -13,9 +13,8 @@ public class SparkleManager : MonoBehaviour
 
 	public void PlayRandomSparklesInArea ()
 	{
-		foreach (GameObject sparkle in sparkles)
+		foreach (GameObject s in sparkles)
 		{
-			GameObject s = sparkle;
 			LeanTween.cancel (s);
 			s.transform.localPosition = new Vector3 (Random.Range (-areaSize.x, areaSize.x) * 0.5f,
 			                                         Random.Range (-areaSize.y, areaSize.y) * 0.5f, 0f);

@@ -67,8 +67,8 @@ namespace IXTADOR.Lanrirex
 
         public void DrawDebugRay( Ray ray, float length )
         {
-            Vector3 velocity = ray.direction * length;
-            Debug.DrawRay( ray.origin, velocity, Color.green);
+            Vector3 rayVector = ray.direction * length;
+            Debug.DrawRay( ray.origin, rayVector, Color.green);
         }
 
         public void LogCameraLookAt()

@@ -16,11 +16,11 @@ namespace IXTADOR.Lanrirex
 
             if (gameTrack != null)
             {
-                Vector3 localPos = gameObject.transform.position;
+                Vector3 pos = gameObject.transform.position;
                 // The scale comes from speedFactorStaticPlacements, matching how other static
                 // placements move.
-                localPos.x -= (gameTrack.timeAdjustedDelta * factor);
-                gameObject.transform.position = localPos;
+                pos.x -= (gameTrack.timeAdjustedDelta * factor);
+                gameObject.transform.position = pos;
             }
         }
 

@@ -464,7 +464,7 @@ namespace IXTADOR.Lanrirex.Menus
 					SetButtonState (buyButton, true);
 					// Cost is stored in cents; 199 shows as "$1.99". N2 is culture-formatted, so
 					// the separator can differ by locale.
-					float costDollars = (float)config.cost / 100.0f;
+					float costDollars = config.cost / 100.0f;
 					SetButtonString(buyButton, "$" + costDollars.ToString("N2"));
 				}
 
@@ -689,7 +689,7 @@ namespace IXTADOR.Lanrirex.Menus
 			} else {
 				SetPurchasing(true);
 				AudioManager.Instance.TriggerOneShot ("AUDIO_SFX_CharacterSelect_BuyCharacterButton");
-				float costDollars = (float)config.cost / 100.0f;
+				float costDollars = config.cost / 100.0f;
 				string costDollarsString = "$" + costDollars.ToString("N2");
 				// Location and price are stashed so PurchaseCompleted can report them after the
 				// asynchronous store callback.

@@ -45,11 +45,10 @@ namespace IXTADOR.Lanrirex.Tools
 			int initYPos = yPos;
 			for(int i = 0; i < DataManager.Instance.dataTables.Length; i++)
 			{
-				int idInd = i;
 				DataTable tab = DataManager.Instance.dataTables[i];
 
-				int row = idInd/gridNum;
-				int col = idInd%gridNum;
+				int row = i/gridNum;
+				int col = i%gridNum;
 				int xPosGrid = xPos + (width + xSpacing)*col;
 				int yPosGrid = yPos + (height + ySpacing)*row;
 
@@ -207,12 +206,12 @@ namespace IXTADOR.Lanrirex.Tools
 				if(!string.IsNullOrEmpty(varValue))
 				{
 					// Check if new string is actual value
-					float varInt = d.Value;
-					if(!float.TryParse(varValue, out varInt))
-						varInt = d.Value;
+					float varFloat = d.Value;
+					if(!float.TryParse(varValue, out varFloat))
+						varFloat = d.Value;
 					
 					// then change float
-					d.Set(varInt);
+					d.Set(varFloat);
 					
 				}
 				increment++;

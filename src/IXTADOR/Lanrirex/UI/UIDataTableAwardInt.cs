@@ -138,8 +138,8 @@ namespace IXTADOR.Lanrirex.UI
 		{
 			int val = dataVarAward.Value;
 
-			// The step only applies when more than two... more precisely, when val/div is at least
-			// 2. An award of exactly 1000 skips the 1000 step. The step of 1 always applies.
+			// The step applies only when val/div is at least 2, so an award of exactly 1000 skips
+			// the 1000 step. The step of 1 always applies.
 			if(val/div > 1)
 			{
 				dataVar.Value += div;

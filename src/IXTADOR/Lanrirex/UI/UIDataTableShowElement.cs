@@ -86,8 +86,7 @@ namespace IXTADOR.Lanrirex.UI
 
 		void UIDisplay()
 		{
-			bool retVal = true;
-			retVal = GetVar(retVal);
+			bool retVal = GetVar(true);
 
 			if(retVal)
 			{

@@ -81,8 +81,7 @@ namespace IXTADOR.Lanrirex.UI
 
         void Update()
         {
-            bool bShowPanel = false;
-            bShowPanel = GetVar(false);
+            bool bShowPanel = GetVar(false);
 
             // The flag is consumed as soon as it is read, so a second true must be written to fire
             // again. The panel is never hidden here.
