@@ -9,7 +9,7 @@ using IXTADOR.Core.Data;
 using IXTADOR.Lanrirex;
 
 namespace Game.Tests {
-	/// <summary>The rules the core jobs rest on: data tables, time formats, the audio manager, the globals hub.</summary>
+	/// <summary>The rules the core rests on: data tables, time formats, the audio manager, the globals hub.</summary>
 	public class CoreRuleTests {
 		[Fact]
 		public void DataTablesLookUpSaveAndLoadOnlyTheirSavedVars() {

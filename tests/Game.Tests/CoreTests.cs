@@ -13,7 +13,7 @@ using IXTADOR.Lanrirex.Menus;
 using IsoEdFileFormat;
 
 namespace Game.Tests {
-	/// <summary>The jobs of the game's core: saved progress, audio, widgets, services, debug tools, file format.</summary>
+	/// <summary>The game's core: saved progress, audio, widgets, services, debug tools, file format.</summary>
 	public class CoreTests {
 		/// <summary>Launches (debug: the development start) and waits for the main menu.</summary>
 		internal static void ToMenu(bool debug = false) {

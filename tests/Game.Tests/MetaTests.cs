@@ -13,7 +13,7 @@ using IXTADOR.Core.Data;
 using IXTADOR.Lanrirex;
 
 namespace Game.Tests {
-	/// <summary>Jobs 11-14, 17 and 18: riders, prizes, banners, quests, sharing and the game services.</summary>
+	/// <summary>Riders, prizes, banners, quests, sharing and the game services.</summary>
 	public class MetaTests {
 		static GameObject Obj(string name) => Engine.LiveObjects().FirstOrDefault(g => g.name == name);
 		static bool Shown(string name) => CoreTests.Shown(name);

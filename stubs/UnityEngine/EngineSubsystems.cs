@@ -9,7 +9,7 @@ namespace UnityEngine {
 			animator.m_Events.Add(new Animator.StateEvent { state = state, time = time, function = function });
 
 		[System.Runtime.CompilerServices.ModuleInitializer]
-		internal static void HookEngineRest() {
+		internal static void HookSubsystems() {
 			FixedStepped += Physics.Step;
 			FrameTicked += TickAnimationAndAudio;
 			Resetting += () => { Physics.Clear(); Shader.Clear(); UnityEngine.GUI.Clear(); };
